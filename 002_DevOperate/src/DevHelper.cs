@@ -13,7 +13,7 @@ namespace DevOperate
     /// <summary>
     /// 设备操作
     /// </summary>
-    public class DevHelper
+    public static class DevHelper
     {
         /// <summary>
         /// 点击控件日志记录时间
@@ -118,7 +118,7 @@ namespace DevOperate
         /// </summary>
         /// <param name="dr"></param>
         /// <returns></returns>
-        public static string GetDeviceDevName(DataRow dr)
+        public static string GetDeviceDevName(this DataRow dr)
         {
             if (dr.RowState == DataRowState.Detached)
                 return "";
@@ -132,7 +132,7 @@ namespace DevOperate
         /// </summary>
         /// <param name="dr"></param>
         /// <returns></returns>
-        public static string GetDeviceFactName(DataRow dr)
+        public static string GetDeviceFactName(this DataRow dr)
         {
             if (dr.RowState == DataRowState.Detached)
                 return "";

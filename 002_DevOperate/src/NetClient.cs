@@ -10,14 +10,19 @@ namespace DevOperate
     /// Per-device connection state: address, TCP client with its reader and writer, receive
     /// buffers, and timing counters for the last exchange.
     /// </summary>
-    public class NetClient
+    public class NetSocket
     {
+        public ConnectionType ConType { set; get; }
+        public Socket TheSocket { set; get; }
+        public bool Connecting { set; get; }
+        public bool Connected { set; get; }
+        public string SockErrorStr { set; get; }
         public string DevKey { set; get; }
-        public string Host { set; get; }
-        public int Port { set; get; }
+        public string RemoteHost { set; get; }
+        public int RemotePort { set; get; }
         public string DevUnit { set; get; } // 网关地址，网关中转有效
         public TcpClient NetWork { set; get; }
-        public byte[] buffer = new byte[512];
+        public byte[] Buffer = new byte[4096];
         public byte[] ByteList = new byte[2048];
         public DataFrame LastData { set; get; }
         public int TimeOut { set; get; }

@@ -637,10 +637,9 @@ namespace DevOperate
                 // negated gives 0xFFFFFFCE, which must equal the 4 bytes after the data.
                 uint Head_SUM = size;
                 int n = 0;
-                // Edition 2 shifts the data by 4 bytes, the same offset ReceiveCallback takes from
-                // IsNetEdition. The two settings have to agree, or the sum is taken over the wrong
-                // bytes.
-                if (CSysMess.SystemSet.Edition == 2)
+                // The network edition shifts the data by 4 bytes, the same offset ReceiveCallback
+                // takes for the header and length.
+                if (CSysMess.IsNetEdition)
                     n = 4;
                 byte[] d_Head_SUM = GetByteData(frame, 16 + n, (int)(4 * size));
                 if (d_Head_SUM == null)

@@ -17,7 +17,7 @@ namespace DevOperate
     /// USB数据交换管理类
     /// 该类负责PC机和设备的USB之间的理交换
     /// </summary>
-    public class UsbControl
+    public class UsbDataSend
     {
 
         public delegate void IdleEventHandler();
@@ -35,66 +35,71 @@ namespace DevOperate
         /// <summary>
         /// USB数据端口
         /// </summary>
-        public UsbHidPort UsbPort;
+        public static UsbHidPort UsbPort;
 
 
-        public event OffLine DevOffLine;
+        public static event OffLine DevOffLine;
 
-        public event Reconnect DevReconnect;
+        public static event Reconnect DevReconnect;
 
-        public event ModAddrEvents ModAddr;
+        public static event ModAddrEvents ModAddr;
         /// <summary>
         /// USB设备是否连接
         /// </summary>
-        bool _usbConnected = false;
+        static bool _usbConnected = false;
         /// <summary>
         /// 发送数据工作线程
         /// </summary>
-        public Thread SendThd = null;
+        public static Thread SendThd = null;
+        /// <summary>
+        /// 发送数据队列
+        /// </summary>
+        public static Dictionary<string, Queue<DataFrame>> DevFrameList = new Dictionary<string, Queue<DataFrame>>();
+        public static bool isAppRunning = true;
         /// <summary>
         /// 接收数据队列
         /// </summary>
-        public Dictionary<string, Queue<Byte[]>> ReceiveDataList = new Dictionary<string, Queue<Byte[]>>();
+        public static Dictionary<string, Queue<Byte[]>> ReceiveDataList = new Dictionary<string, Queue<Byte[]>>();
         /// <summary>
         /// These fields are filled by usb_OnDataRecieved, and the send loop resets them before each
         /// write. Only one request is in flight at a time.
         /// </summary>
-        private long received_count = 0;
-        private byte[] buffer = new byte[4096];
+        private static long received_count = 0;
+        private static byte[] buffer = new byte[4096];
         /// <summary>
         /// wait is true while a good reply is being handed to DataReceive. The send loop waits up
         /// to 5 s from the write for this to finish, so the next frame is not sent while the last
         /// reply is still being processed.
         /// </summary>
-        private bool wait = false;
+        private static bool wait = false;
         /// <summary>
         /// 收到数据延时(ms)
         /// </summary>
-        int timeout = 1000;
+        static int timeout = 1000;
         /// <summary>
         /// _resucc is set by the receive callback when a frame passes the checksum. The send loop
         /// polls it to end its wait early.
         /// </summary>
-        bool _resucc = false;
-        byte[] write = null;
-        string sendKey = "";
+        static bool _resucc = false;
+        static byte[] write = null;
+        static string sendKey = "";
 
         /// <summary>
         /// 线程挂起判断值
         /// </summary>
-        private ManualResetEvent sendSuspend = new ManualResetEvent(true);
+        private static ManualResetEvent sendSuspend = new ManualResetEvent(true);
         /// <summary>
         /// When waitOne is true, set through SetWait during device removal, the send loop idles
         /// without taking the queue lock.
         /// </summary>
-        bool waitOne = false;
+        static bool waitOne = false;
         #endregion
 
         #region 成员方法 
         /// <summary>
         /// 构造函数
         /// </summary>
-        public UsbControl()
+        static UsbDataSend()
         {
             //USB数据端口
             UsbPort = new UsbHidPort();
@@ -114,11 +119,11 @@ namespace DevOperate
         /// every wait for a reply, which can be up to several seconds per frame. Any other code
         /// that locks DevFrameList is blocked for that whole time.
         /// </summary>
-        void Send()
+        static void Send()
         {
             try
             {
-                while (true)
+                while (isAppRunning)
                 {
                     if (waitOne)
                     {
@@ -127,9 +132,9 @@ namespace DevOperate
                         continue;
                     }
 
-                    lock (DataSend.DevFrameList)
+                    lock (DevFrameList)
                     {
-                        string[] keys = DataSend.DevFrameList.Keys.ToArray();
+                        string[] keys = DevFrameList.Keys.ToArray();
                         Queue<string> keyQue = new Queue<string>(keys);
                         while (keyQue.Count > 0)
                         {
@@ -149,12 +154,12 @@ namespace DevOperate
                                     continue;
                                 }
 
-                                if (!DataSend.DevFrameList.ContainsKey(key))
+                                if (!DevFrameList.ContainsKey(key))
                                 {
                                     Thread.Sleep(1);
                                     continue;
                                 }
-                                Queue<DataFrame> temQue = DataSend.DevFrameList[key];
+                                Queue<DataFrame> temQue = DevFrameList[key];
                                 if (temQue == null)
                                 {
                                     Thread.Sleep(1);
@@ -383,7 +388,7 @@ namespace DevOperate
         /// <param name="buffer">数据帧</param>
         /// <param name="Datalen">数据帧数据域长度</param>
         /// <returns></returns>
-        public bool IsFrameIntegrity(byte[] buffer, uint Datalen)
+        public static bool IsFrameIntegrity(byte[] buffer, uint Datalen)
         {
             try
             {
@@ -408,7 +413,7 @@ namespace DevOperate
         /// <param name="starIndex">起始位置从0开始</param>
         /// <param name="len">数据长度</param>
         /// <returns></returns>
-        public byte[] GetByteData(byte[] frame, int starIndex, int len)
+        public static byte[] GetByteData(byte[] frame, int starIndex, int len)
         {
             byte[] newBytes = new byte[len];
             if (frame.Length < starIndex + len) return null;
@@ -425,7 +430,7 @@ namespace DevOperate
         /// <param name="frame">完整帧</param>
         /// <param name="size">数据域长度</param>
         /// <returns>校验和是否正确</returns>
-        private bool VerifyCheckSum(byte[] frame, uint size)
+        private static bool VerifyCheckSum(byte[] frame, uint size)
         {
             try
             {
@@ -470,7 +475,7 @@ namespace DevOperate
         /// <summary>
         /// 发送线程启动
         /// </summary>
-        public void SendThreadStart()
+        public static void SendThreadStart()
         {
             //启动数据发送线程
             if (SendThd.ThreadState != System.Threading.ThreadState.Running)
@@ -483,7 +488,7 @@ namespace DevOperate
         /// <summary>
         /// 发送线程关闭
         /// </summary>
-        public void SendThreadClose()
+        public static void SendThreadClose()
         {
             try
             {
@@ -504,7 +509,7 @@ namespace DevOperate
         /// 设置设备离线状态
         /// </summary>
         /// <param name="key"></param>
-        public void SetOnlineState(string key)
+        public static void SetOnlineState(string key)
         {
             if (CSysMess.ProjectDt == null) return;
             DataRow[] dr = CSysMess.ProjectDt.Select("guid='" + key + "'");
@@ -522,7 +527,7 @@ namespace DevOperate
         /// USB连接操作
         /// </summary>
         /// <returns></returns>
-        public bool USBConect()
+        public static bool USBConect()
         {
             CloseUSB();
 
@@ -542,7 +547,7 @@ namespace DevOperate
         /// <summary>
         /// USB卸载
         /// </summary>
-        public void CloseUSB()
+        public static void CloseUSB()
         {
             // The flag is cleared before disposing, so the send loop switches to its disconnected
             // branch and stops writing to the device being closed.
@@ -555,7 +560,7 @@ namespace DevOperate
         /// <summary>
         /// USB断开
         /// </summary>
-        void usb_OnDeviceRemoved(object sender, EventArgs e)
+        static void usb_OnDeviceRemoved(object sender, EventArgs e)
         {
             // The send loop is paused while the device is closed, then let go again. It then sees
             // _usbConnected false and marks devices offline.
@@ -567,7 +572,7 @@ namespace DevOperate
         /// This handler clears the connection flag and leaves the send loop paused. It stays paused
         /// until a device arrives and SetWait(false) is called.
         /// </summary>
-        void usb_OnSpecifiedDeviceRemoved(object sender, EventArgs e)
+        static void usb_OnSpecifiedDeviceRemoved(object sender, EventArgs e)
         {
             try
             {
@@ -586,7 +591,7 @@ namespace DevOperate
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        void usb_OnSpecifiedDeviceArrived(object sender, EventArgs e)
+        static void usb_OnSpecifiedDeviceArrived(object sender, EventArgs e)
         {
             try
             {
@@ -608,7 +613,7 @@ namespace DevOperate
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="args"></param>
-        void usb_OnDataRecieved(object sender, DataRecievedEventArgs args)
+        static void usb_OnDataRecieved(object sender, DataRecievedEventArgs args)
         {
             // HID callback. It builds a reply in buffer across reports. A frame is parsed once at
             // least 24 bytes are held. A frame that passes the checksum wakes the send loop
@@ -729,7 +734,7 @@ namespace DevOperate
         /// so both links are never paused together. sendSuspend is set only on resume; the send
         /// loop polls waitOne instead.
         /// </summary>
-        public void SetWait(bool wait)
+        public static void SetWait(bool wait)
         {
             if (!wait)
                 sendSuspend.Set();
@@ -741,10 +746,10 @@ namespace DevOperate
         /// <summary>
         /// 热插拔事件
         /// </summary>
-        public event EventHandler OnDeviceArrived;
+        public static event EventHandler OnDeviceArrived;
         /// <summary>
         /// 热插拔事件
         /// </summary>
-        public event EventHandler OnDeviceRemoved;
+        public static event EventHandler OnDeviceRemoved;
     }
 }

@@ -20,6 +20,7 @@ namespace AppControl
         public EqItem()
         {
             this.Visible = true;
+            this.Enable = true;
             // Default is a semi-transparent purple, which differs from the Red declared in the
             // DefaultValue attribute below, so the designer treats the initial color as changed.
             this.BackColor = Color.FromArgb(50, 192, 0, 192);
@@ -114,6 +115,15 @@ namespace AppControl
         /// 选中悬浮图像
         /// </summary>
         public Image SelectedHoverImage { get; set; }
+        /// <summary>
+        /// 是否可用（按钮列表项）
+        /// </summary>
+        [DefaultValue(true)]
+        public bool Enable { get; set; }
+        /// <summary>
+        /// 图像（按钮列表项）
+        /// </summary>
+        public Image Image { get; set; }
 
         #endregion
     }

@@ -8,7 +8,7 @@ namespace AppControl
 {
     [DefaultProperty("Items")]
     [DefaultEvent("SelectedIndexChanged")]
-    public class EqList : Control
+    public class MyButtonList : Control
     {
         /// <summary>
         /// Keys for the handler list in Events, so each event costs storage only once a handler is
@@ -40,7 +40,7 @@ namespace AppControl
         [Category("附加属性")]
         public event EventHandler ButtonClick = null;
 
-        public EqList()
+        public MyButtonList()
 
         {
             // Double buffering with all painting in WM_PAINT avoids flicker because every mouse

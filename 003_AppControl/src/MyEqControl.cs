@@ -15,7 +15,9 @@ namespace AppControl
         public enum SLVStep
         {
             One=1,
-            Two=2
+            Two=2,
+            Step1 = One,
+            Step2 = Two
         }
         
         private SLVStep _hLSLVStep = SLVStep.One; 

@@ -10,6 +10,7 @@ namespace AppControl
     /// </summary>
     public enum RoundStyle
     {
+        None = 0,
         TopLeft = 1,
         TopRight = 2,
         BottomLeft = 3,

@@ -28,7 +28,7 @@ namespace AppControl
         float _freqMinValue = 20;
         int _freqTickFrequency = 5;
         float _freqSmallChange = 1;
-        System.Drawing.Color _btnColor = AppHelper.ControlMess.AppColor;
+        System.Drawing.Color _btnColor = ControlMess.AppColor;
 
         [Description("按钮颜色")]
         [System.ComponentModel.Category("附加属性")]

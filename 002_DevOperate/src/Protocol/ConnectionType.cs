@@ -1,0 +1,10 @@
+namespace DevOperate
+{
+    /// <summary>
+    /// 网络连接方式
+    /// </summary>
+    public enum ConnectionType
+    {
+        TCP
+    }
+}

@@ -1,0 +1,165 @@
+using System;
+using System.IO.Ports;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+
+namespace DeviceStandIn
+{
+    /// <summary>
+    /// The links the device is reached over. Every link cuts requests into frames, hands them to
+    /// the device and writes its answer back; the answer's magic depends on the link.
+    /// </summary>
+    public static class Servers
+    {
+        static void Run(ThreadStart body)
+        {
+            Thread t = new Thread(() =>
+            {
+                try { body(); }
+                catch (ThreadAbortException) { }
+                catch (Exception err) { Console.Error.WriteLine(err.Message); }
+            });
+            t.IsBackground = true;
+            t.Start();
+        }
+
+        /// <summary>TCP server: one frame per answer, written at once.</summary>
+        public static TcpListener StartTcp(Device dev, IPAddress ip, int port)
+        {
+            TcpListener listener = new TcpListener(ip, port);
+            listener.Start();
+            Run(() =>
+            {
+                while (true)
+                {
+                    TcpClient client = listener.AcceptTcpClient();
+                    client.NoDelay = true;
+                    Run(() =>
+                    {
+                        using (client)
+                        {
+                            NetworkStream ns = client.GetStream();
+                            FrameReader reader = new FrameReader();
+                            byte[] buf = new byte[4096];
+                            int n;
+                            while ((n = ns.Read(buf, 0, buf.Length)) > 0)
+                                foreach (byte[] req in reader.Push(buf, n))
+                                {
+                                    byte[] ans = dev.Handle(req, Frame.MagicNet);
+                                    if (ans != null)
+                                        ns.Write(ans, 0, ans.Length);
+                                }
+                        }
+                    });
+                }
+            });
+            return listener;
+        }
+
+        /// <summary>UDP server: one frame per datagram, answered to the sender.</summary>
+        public static UdpClient StartUdp(Device dev, IPAddress ip, int port)
+        {
+            UdpClient udp = new UdpClient(new IPEndPoint(ip, port));
+            Run(() =>
+            {
+                while (true)
+                {
+                    IPEndPoint from = new IPEndPoint(IPAddress.Any, 0);
+                    byte[] req = udp.Receive(ref from);
+                    byte[] ans = dev.Handle(req, Frame.MagicNet);
+                    if (ans != null)
+                        udp.Send(ans, ans.Length, from);
+                }
+            });
+            return udp;
+        }
+
+        /// <summary>Network-module search and settings (see DevOperate.ScanNetWorkDev).</summary>
+        public static void StartScan(Device dev, int port)
+        {
+            UdpClient udp = new UdpClient(new IPEndPoint(IPAddress.Any, port));
+            Run(() =>
+            {
+                while (true)
+                {
+                    IPEndPoint from = new IPEndPoint(IPAddress.Any, 0);
+                    byte[] req = udp.Receive(ref from);
+                    byte[] ans = dev.Module.Handle(req);
+                    if (ans != null)
+                        udp.Send(ans, ans.Length, from);
+                    dev.Module.AfterAnswer();
+                }
+            });
+        }
+
+        /// <summary>USB: 64-byte HID reports carried over a loopback socket (stubs/UsbHidPort).</summary>
+        public static void StartUsb(Device dev, int port)
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, port);
+            listener.Start();
+            Run(() =>
+            {
+                while (true)
+                {
+                    TcpClient client = listener.AcceptTcpClient();
+                    client.NoDelay = true;
+                    Run(() =>
+                    {
+                        using (client)
+                        {
+                            NetworkStream ns = client.GetStream();
+                            FrameReader reader = new FrameReader();
+                            byte[] report = new byte[64];
+                            while (ReadAll(ns, report))
+                                foreach (byte[] req in reader.Push(report, report.Length))
+                                {
+                                    byte[] ans = dev.Handle(req, Frame.MagicSerial);
+                                    if (ans == null)
+                                        continue;
+                                    byte[] padded = new byte[(ans.Length + 63) / 64 * 64];
+                                    ans.CopyTo(padded, 0);
+                                    ns.Write(padded, 0, padded.Length);
+                                }
+                        }
+                    });
+                }
+            });
+        }
+
+        static bool ReadAll(NetworkStream ns, byte[] buf)
+        {
+            int got = 0;
+            while (got < buf.Length)
+            {
+                int n = ns.Read(buf, got, buf.Length - got);
+                if (n <= 0)
+                    return false;
+                got += n;
+            }
+            return true;
+        }
+
+        /// <summary>Serial line (in tests one end of a socat pseudo-terminal pair).</summary>
+        public static void StartSerial(Device dev, string portName, int baud)
+        {
+            SerialPort sp = new SerialPort(portName, baud, Parity.None, 8, StopBits.One);
+            sp.Open();
+            Run(() =>
+            {
+                FrameReader reader = new FrameReader();
+                byte[] buf = new byte[4096];
+                while (true)
+                {
+                    int n = sp.Read(buf, 0, buf.Length);
+                    foreach (byte[] req in reader.Push(buf, n))
+                    {
+                        byte[] ans = dev.Handle(req, Frame.MagicSerial);
+                        if (ans != null)
+                            sp.Write(ans, 0, ans.Length);
+                    }
+                }
+            });
+        }
+    }
+}
