@@ -1953,9 +1953,8 @@ namespace WpfApp
             b = b && (!keys.Contains("Alt") || alt);
             b = b && (!keys.Contains("Shift") || shift);
             Key key = (Key)Enum.Parse(typeof(Key), keys[keys.Length - 1],true);
-            // Only a configured key of F12 opens the dialog; any other configured key does nothing
-            // here.
-            if (key == Key.F12)
+            // The configured key (MicDefaultNGKey, default Ctrl+F11) opens the dialog.
+            if (key == e.Key)
             {
                 b = b && key == e.Key;
                 if (b) 
@@ -2103,6 +2102,26 @@ namespace WpfApp
                 popNewDevice.Items.Children.Add(it);
             }
             if (popNewDevice.Items.Children.Count > 0) btnAddDevice.ShowArrow = Visibility.Visible;
+        }
+
+        /// <summary>
+        /// 选择设备类型新建设备
+        /// </summary>
+        private void btnAddDevice_Click(object sender, RoutedEventArgs e)
+        {
+            popNewDevice.IsOpen = false;
+            FrmNewDevice frm = new FrmNewDevice();
+            if (frm.ShowDialog() == true) new BiultNet(this).InitiDevice(frm.SelectedID);
+        }
+
+        /// <summary>
+        /// 语言设置
+        /// </summary>
+        private void btnLanguageSetting_Click(object sender, RoutedEventArgs e)
+        {
+            popLanguage.IsOpen = false;
+            FrmLanguageSetting frm = new FrmLanguageSetting();
+            if (frm.ShowDialog() == true) InitLanguage();
         }
 
         /// <summary>

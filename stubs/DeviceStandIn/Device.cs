@@ -1,3 +1,4 @@
+// Device stand-in (see Program.cs): the device itself, its parameters and its answers.
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,3 +1,4 @@
+// Device stand-in (see Program.cs): the frames of the device protocol, as the device sees them.
 using System;
 using System.Collections.Generic;
 using System.IO;

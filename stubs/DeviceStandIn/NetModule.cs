@@ -1,3 +1,4 @@
+// Device stand-in (see Program.cs): the device's network module (search and network settings).
 using System;
 using System.IO;
 using System.Net;

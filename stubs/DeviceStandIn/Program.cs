@@ -43,6 +43,7 @@ namespace DeviceStandIn
             para.DevName = dev.Name;
             para.workType = opt.ContainsKey("tcp") || !opt.ContainsKey("udp") ? NetDev.NetWorkType.TCPServer : NetDev.NetWorkType.UDPServer;
             para.PortNo = ushort.Parse(get(para.workType == NetDev.NetWorkType.TCPServer ? "tcp" : "udp", "0"));
+            para.RemotePortNo = para.PortNo;   // the firmware updater connects there too
             para.BaudRate = int.Parse(get("baud", "115200"));
             dev.Module = new NetModule(para);
 
@@ -68,14 +69,18 @@ namespace DeviceStandIn
                 Servers.StartScan(dev, int.Parse(opt["scan"]));
             if (opt.ContainsKey("usb"))
                 Servers.StartUsb(dev, int.Parse(opt["usb"]));
+            System.IO.Ports.SerialPort serial = null;
             if (opt.ContainsKey("serial"))
-                Servers.StartSerial(dev, opt["serial"], para.BaudRate);
+                serial = Servers.StartSerial(dev, opt["serial"], para.BaudRate);
 
             Console.WriteLine("READY");
             Console.Out.Flush();
             while (Console.In.ReadLine() != null)
             {
             }
+            // closing the line ends the read that would keep the process alive
+            if (serial != null)
+                serial.Close();
             return 0;
         }
     }

@@ -1,3 +1,4 @@
+// Device stand-in (see Program.cs): the links (TCP, UDP, search, USB reports, serial line).
 using System;
 using System.IO.Ports;
 using System.Net;
@@ -141,7 +142,7 @@ namespace DeviceStandIn
         }
 
         /// <summary>Serial line (in tests one end of a socat pseudo-terminal pair).</summary>
-        public static void StartSerial(Device dev, string portName, int baud)
+        public static SerialPort StartSerial(Device dev, string portName, int baud)
         {
             SerialPort sp = new SerialPort(portName, baud, Parity.None, 8, StopBits.One);
             sp.Open();
@@ -160,6 +161,7 @@ namespace DeviceStandIn
                     }
                 }
             });
+            return sp;
         }
     }
 }

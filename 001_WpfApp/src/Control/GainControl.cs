@@ -744,6 +744,9 @@ namespace WpfApp.Control
 
         private void groupClick(object sender, RoutedEventArgs e)
         {
+            // 通道联调分组
+            WpfApp.Form.SubForm.FrmChannelLink frm = new WpfApp.Form.SubForm.FrmChannelLink(ChannelType);
+            if (frm.ShowDialog() == true) MainWindow.UpdateGainControl();
         }
 
         public void UpdateGain(DevMess dm)

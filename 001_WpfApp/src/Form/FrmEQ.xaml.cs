@@ -13,6 +13,8 @@ using AppControl;
 using DevOperate;
 using WpfApp.Control;
 using WpfApp.Operation;
+using MyComboBox = WpfApp.Control.MyComboBox;
+using MyEqualizer = WpfApp.Control.MyEqualizer;
 
 
 namespace WpfApp.Form

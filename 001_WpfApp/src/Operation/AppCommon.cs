@@ -759,7 +759,7 @@ namespace WpfApp.Operation
                     }
                     else
                     {
-                        var ctrl = frm as Control;
+                        var ctrl = frm as System.Windows.Controls.Control;
                         if (ctrl != null)
                         {
                             //都不是，则从头部模版查找

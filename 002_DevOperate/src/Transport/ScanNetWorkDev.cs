@@ -57,10 +57,6 @@ namespace DevOperate
         static Thread recThd = null;
         static object lockObj = new object();
 
-        public ScanNetWorkDev()
-        {
-        }
-
         /// <summary>
         /// 广播搜索包
         /// </summary>

@@ -27,7 +27,7 @@ namespace DevOperate
         //设备连接队列
         public static Dictionary<string, Queue<DataFrame>> DevFrameList = new Dictionary<string, Queue<DataFrame>>();
         //已连接设备, key:ip
-        public static Dictionary<string, UdpRec> SocketList = new Dictionary<string, UdpRec>();
+        static Dictionary<string, UdpRec> SocketList = new Dictionary<string, UdpRec>();
 
         public static bool isAppRunning = true;
         static bool waitOne = false;

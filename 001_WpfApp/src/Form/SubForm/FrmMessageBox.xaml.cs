@@ -6,6 +6,7 @@ using System.Data.OleDb;
 using DevOperate;
 using System.Windows.Forms;
 using MessageBox = System.Windows.MessageBox;
+using WpfApp.Control;
 
 namespace WpfApp.Form.SubForm
 {

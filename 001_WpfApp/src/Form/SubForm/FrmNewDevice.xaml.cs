@@ -7,6 +7,7 @@ using System.Windows.Input;
 using System.Data;
 using System.Data.OleDb;
 using WpfApp.Control;
+using DevOperate;
 
 namespace WpfApp.Form.SubForm
 {

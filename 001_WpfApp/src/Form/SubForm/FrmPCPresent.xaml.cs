@@ -12,6 +12,7 @@ using DevOperate;
 using WpfApp.Form;
 using WpfApp.Operation;
 using WpfApp.Control;
+using AppHelper;
 
 namespace WpfApp.Form.SubForm
 {
