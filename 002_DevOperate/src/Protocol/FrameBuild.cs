@@ -223,6 +223,10 @@ namespace DevOperate
 
         private static int GetPortType(DataRow dr)
         {
+            // 网络搜索到的 UDP / Dante 模块由 UdpSend 连接（BiultNet），帧走 UDP 队列
+            NetDev netDev = dr.Table.Columns.Contains("NetDev") ? dr["NetDev"] as NetDev : null;
+            if (netDev != null && (netDev.workType == NetDev.NetWorkType.UDP || netDev.workType == NetDev.NetWorkType.Dante))
+                return CSysMess.Prototype.UDP;
             if (dr.Table.Columns.Contains("PortType") && dr["PortType"].ToString().Trim().Length > 0)
                 return DataOpr.ToInt32(dr["PortType"]);
             return CSysMess.SystemSet == null ? 0 : CSysMess.SystemSet.PortType;
