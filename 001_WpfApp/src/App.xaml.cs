@@ -22,6 +22,7 @@ namespace WpfApp
             AppCfg cfg = AppCfg.GetAppConfig(AppCommon.ProName);
             CSysMess.Ver = cfg.Ver;
             CSysMess.VerDate = cfg.VerDate;
+            CSysMess.IsNetEdition = cfg.Networkedition;
             //设备型号表, 数据库及语言文字
             CSysMess.LoadTables();
             //系统设置(语言, 端口)
