@@ -18,14 +18,8 @@ namespace Tests.Wiring
             CSysMess.LoadTables();
         }
 
-        public static IEnumerable<object[]> Models()
-        {
-            foreach (DataRow dr in CSysMess.DevListDt.Rows)
-                yield return new object[] { dr["devname"].ToString() };
-        }
-
         [Theory]
-        [MemberData(nameof(Models))]
+        [MemberData(nameof(ModelData.ModelDataTests.Models), MemberType = typeof(ModelData.ModelDataTests))]
         public void EachPanelShownForAModelInitialisesForIt(string model)
         {
             uint proid = (uint)CSysMess.DevListDt.Select("devname='" + model + "'")[0]["proid"];
