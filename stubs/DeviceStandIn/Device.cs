@@ -37,7 +37,6 @@ namespace DeviceStandIn
         uint startUp = 1;
         uint currentNo = 1;
         bool dormant;
-        byte[] eqBypass = new byte[4];
 
         public Device(string model, uint cpuId, ushort addr, string name)
         {
@@ -124,7 +123,7 @@ namespace DeviceStandIn
                 case CFunIndex.PL_FUN_GET_PRESET_NAME:
                     ProPresetSave ps = new ProPresetSave();
                     ps.PresetNo = Word(d, 0) % 32;
-                    SetText(ps.PresetName, presetNames[ps.PresetNo] ?? "");
+                    SetText(ps.PresetName, (presetNames[ps.PresetNo] ?? "").PadRight(20));   // names are written space-padded
                     return ToBytes(ps);
                 case CFunIndex.PL_FUN_DEVNAME_GET:
                     return ToBytes(mess.DevName);
@@ -151,7 +150,7 @@ namespace DeviceStandIn
                     break;
                 case CFunIndex.PL_FUN_EQ_BYPASS_SET:
                 case CFunIndex.PL_FUN_EQ_NOT_BYPASS_SET:
-                    eqBypass = (byte[])d.Clone();
+                    SetEqBypass(d, (CFunIndex)req.Fun == CFunIndex.PL_FUN_EQ_BYPASS_SET ? (byte)1 : (byte)0);
                     break;
                 case CFunIndex.SET_VD_DORMANCY:
                     dormant = Word(d, 0) == 0;
@@ -239,6 +238,25 @@ namespace DeviceStandIn
             Array.Clear(state, 0, 4);
             set[index] = state;
             return 0;
+        }
+
+        /// <summary>
+        /// EQ bypass (ProEQBypass): bit i of byte 0 / byte 1 sets the Bypass of every PEQ band of
+        /// In&lt;i&gt; / Out&lt;i&gt;.
+        /// </summary>
+        void SetEqBypass(byte[] d, byte val)
+        {
+            foreach (DataRow r in md.Select("module='PEQ'"))
+            {
+                string ch = r["channel"].ToString();
+                int side = ch.StartsWith("In") ? 0 : 1;
+                int bit = int.Parse(ch.Substring(side == 0 ? 2 : 3));
+                ProPeq p = Param<ProPeq>(r);
+                if (d.Length <= side || (d[side] & (1 << bit)) == 0 || p == null)
+                    continue;
+                p.Peq.Bypass = val;
+                current[Convert.ToUInt16(r["mdindex"])] = ToBytes(p);
+            }
         }
 
         Dictionary<ushort, byte[]> Slot(uint preset)

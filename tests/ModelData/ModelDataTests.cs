@@ -43,9 +43,11 @@ namespace Tests.ModelData
             Assert.NotNull(mess.ModuleList);
             Assert.Equal(new object[] { ins, outs, ins, outs }, new object[] { mess.InputNum, mess.OutputNum, dr["inputnum"], dr["outputnum"] });
             Assert.Equal(ins + outs, mess.GainList.Count);
-            // DF45 models also carry AFC, auto-mixer (one "AutoMix-Out" crosspoint per output) and camera
+            // DF45 models also carry AFC, camera and the auto-mixer, whose page is a fixed 8 x 8 block
+            // (FrmAutoMix: eight "AutoMix-Out" buttons, eight AutoMixChannels)
             bool full = (DevInterface)item["interface"] == DevInterface.DF45;
-            Assert.Equal(ins * outs + (full ? outs : 0), mess.MixerList.Count);
+            Assert.Equal(ins * outs + (full ? 8 : 0), mess.MixerList.Count);
+            Assert.Equal(full ? 8 : 0, mess.AutoMixInList.Count);
             Assert.Equal(new object[] { full, full ? ins : 0, full ? ins : 0 },
                          new object[] { mess.AutoMixOut != null, mess.FeedBackList.Count, mess.CameraChannelSet.Count });
             Assert.Equal("In A", mess.InputNames["In0"]);

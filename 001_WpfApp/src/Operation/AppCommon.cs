@@ -580,6 +580,7 @@ namespace WpfApp.Operation
             mess.CameraStatusRead = ps.CameraStatusRead;
             mess.AutoMixOut = ps.AutoMixOut;
             mess.G_Gain = ps.G_Gain;
+            mess.NoiseMux = ps.NoiseMux;
             for (int i = 0; i < ps.InputModeList.Length; i++)
             {
                 mess.InputModeList.Add(ps.InputModeNameList[i], ps.InputModeList[i]);
@@ -645,6 +646,7 @@ namespace WpfApp.Operation
                 if (ps.CameraChannelSetList != null && ps.CameraChannelSetList.Length > 0 && ps.CameraChannelSetList[i] != null) mess.CameraChannelSet[chn] = ps.CameraChannelSetList[i];
                 if (ps.ExtendList != null && ps.ExtendList.Length > 0 && ps.ExtendList[i] != null) mess.ExtendList[chn] = ps.ExtendList[i];
                 if (ps.ExtendBypassList != null && ps.ExtendBypassList.Length > 0 && ps.ExtendBypassList[i] != null) mess.ExtendBypassList[chn] = ps.ExtendBypassList[i];
+                if (ps.AudioNoiseList != null && ps.AudioNoiseList.Length > 0 && ps.AudioNoiseList[i] != null) mess.AudioNoiseList[chn] = ps.AudioNoiseList[i];
                 mess.LpfList.Add(ps.InChannelList[i], ps.InLpfList[i]);
                 mess.HpfList.Add(ps.InChannelList[i], ps.InHpfList[i]);
             }
@@ -853,7 +855,6 @@ namespace WpfApp.Operation
                 if (dm.GainList.ContainsKey(s)) dm.GainList[s].Gain = (Gain)arc.OutGainList[index].Gain.Clone();
                 if (dm.HpfList.ContainsKey(s)) dm.HpfList[s].Hlpf = (Hlpf)arc.OutHpfList[index].Hlpf.Clone();
                 if (dm.LpfList.ContainsKey(s)) dm.LpfList[s].Hlpf = (Hlpf)arc.OutLpfList[index].Hlpf.Clone();
-                if (dm.AudioNoiseList.ContainsKey(s)) dm.AudioNoiseList[s].InputMode = arc.AudioNoiseList[index].InputMode.Clone();
                 if (dm.PeqList.ContainsKey(s))
                 {
                     for (int k = 0; k < dm.OutPeqCount; k++)
@@ -880,6 +881,7 @@ namespace WpfApp.Operation
                 if (dm.CameraChannelSet != null && dm.CameraChannelSet.ContainsKey(s) && arc.CameraChannelSetList[index] != null) dm.CameraChannelSet[s].CameraChannelSet = (CameraChannelSet)arc.CameraChannelSetList[index].CameraChannelSet.Clone();
                 if (dm.ExtendList.ContainsKey(s)) dm.ExtendList[s].RmsDrc = (RmsDrc)arc.ExtendList[index].RmsDrc.Clone();
                 if (dm.ExtendBypassList.ContainsKey(s)) dm.ExtendBypassList[s].Bypass = (Bypass)arc.ExtendBypassList[index].Bypass.Clone();
+                if (dm.AudioNoiseList.ContainsKey(s)) dm.AudioNoiseList[s].InputMode = arc.AudioNoiseList[index].InputMode.Clone();
                 if (dm.PeqList.ContainsKey(s))
                 {
                     for (int k = 0; k < dm.InPeqCount; k++)
@@ -921,6 +923,7 @@ namespace WpfApp.Operation
             {
                 dm.G_Gain.Gain = (Gain)arc.G_Gain.Gain.Clone();
             }
+            if (arc.AutoMixOut != null) dm.AutoMixOut.Mixer = ((ProAutoMix_Out_Set)arc.AutoMixOut.Clone()).Mixer;
             if (arc.RouteMode != null)
             {
                 dm.RouteMode.DevRoute = (RouteMode)arc.RouteMode.DevRoute.Clone();

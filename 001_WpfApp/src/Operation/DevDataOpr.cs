@@ -503,6 +503,7 @@ namespace WpfApp.Operation
                         _presentNo = (byte)i;
                         dm.PresetFlag[_presentNo] = 1;
                         dm.ArchiveNames[_presentNo] = _fac.PresetNames[_presentNo];
+                        dm.Aarhive[_presentNo] = _fac.Presets[_presentNo];
                         AppCommon.TbCurrPreset(dm, _fac.Presets[_presentNo]);
                         //载入第一个
                         _tempDic = AppCommon.GetDevParam(CSysMess.CurDevRow, CFunIndex.PropertyTotal, 0, false);

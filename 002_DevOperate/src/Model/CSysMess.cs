@@ -52,7 +52,7 @@ namespace DevOperate
 
         private static string _sysLang = "L001";
         /// <summary>
-        /// 界面语言（L001/L002/L003），改变时通知各界面
+        /// 界面语言（L001/L002/L003），同时记入 SystemSet，改变时通知各界面
         /// </summary>
         public static string SysLang
         {
@@ -60,6 +60,7 @@ namespace DevOperate
             set
             {
                 _sysLang = value;
+                SystemSet.SysLang = value;
                 if (CurLanguageChanged != null) CurLanguageChanged();
             }
         }

@@ -405,7 +405,7 @@ namespace WpfApp.Form.SubForm
         {
             if (lstBox.SelectedItem == null || Row == null) return;
             //DIF440专用
-            if (CSysMess.CurDevRow["unit"].Equals("DIF440") && SelectedItem.Index == "0")
+            if (CSysMess.CurInterface == DevInterface.DIF440 && SelectedItem.Index == "0")
             {
                 SaveToBoot(CSysMess.CurDevRow, Mess);
                 return;

@@ -67,7 +67,7 @@ namespace WpfApp.Form.SubForm
             foreach (var item in Mess.OutputNames)
             {
                 var txt = new System.Windows.Controls.TextBlock();
-                txt.Text = $"In {outindex + 1}";
+                txt.Text = $"Out {outindex + 1}";
                 txt.Style = FindResource("styleTextBlock") as Style;
                 System.Windows.Controls.Grid.SetColumn(txt, 1);
                 System.Windows.Controls.Grid.SetRow(txt, outindex);
