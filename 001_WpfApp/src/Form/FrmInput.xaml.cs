@@ -620,11 +620,11 @@ namespace WpfApp.Form
                     // NoiseGateList and NgBypassList must both hold an entry for this channel.
                     CurMess.NoiseGateList[InChannel].RmsDrc.Thrd = thrd;
                     CurMess.NoiseGateList[InChannel].RmsDrc.Attack = attach;
-                    FrameBuild.BuildFrame(CurRow, CurMess.NoiseGateList[InChannel], CFunIndex.CF_NOISEGATE);
+                    FrameBuild.BuildFrame(CurRow, CurMess.NoiseGateList[InChannel], CFunIndex.CF_NOISEGATE, false);
                     // Bypass is written as 0 and sent under the same CF_NOISEGATE index as the
                     // gate values.
                     CurMess.NgBypassList[InChannel].Bypass.BpValue = 0;
-                    FrameBuild.BuildFrame(CurRow, CurMess.NgBypassList[InChannel], CFunIndex.CF_NOISEGATE);
+                    FrameBuild.BuildFrame(CurRow, CurMess.NgBypassList[InChannel], CFunIndex.CF_NOISEGATE, false);
 
                     // Refreshes the noise gate page so it shows the new threshold and attack.
                     MainWindow.Form.frmNoiseGate.UpdateRmsDrc();
