@@ -1,8 +1,22 @@
 using System;
 using System.Reflection;
+using System.Runtime.InteropServices;
 
 namespace DevOperate
 {
+    /// <summary>
+    /// 参数类的公共基类：Clone 深拷贝（不带字段，不改变报文布局）
+    /// </summary>
+    [Serializable]
+    [StructLayout(LayoutKind.Sequential)]
+    public abstract class ProParam
+    {
+        public object Clone()
+        {
+            return ProHelper.DeepClone(this);
+        }
+    }
+
     /// <summary>
     /// 参数类共用的深拷贝与联动
     /// </summary>

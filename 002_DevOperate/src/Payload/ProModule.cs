@@ -22,16 +22,11 @@ namespace DevOperate
     /// </summary>
     [Serializable]
     [StructLayout(LayoutKind.Sequential)]
-    public class Gain
+    public class Gain : ProParam
     {
         public byte Mute { get; set; }
         public byte Phase { get; set; }
         public float Value { get; set; }
-
-        public object Clone()
-        {
-            return ProHelper.DeepClone(this);
-        }
 
         /// <summary>
         /// 把本对象相对 old 的改变带到联动设备的 target
@@ -47,18 +42,13 @@ namespace DevOperate
     /// </summary>
     [Serializable]
     [StructLayout(LayoutKind.Sequential)]
-    public class Peq
+    public class Peq : ProParam
     {
         public byte Bypass { get; set; }
         public uint Fc { get; set; }
         public float Gain { get; set; }
         public float Q { get; set; }
         public byte Type { get; set; }
-
-        public object Clone()
-        {
-            return ProHelper.DeepClone(this);
-        }
 
         /// <summary>
         /// 把本对象相对 old 的改变带到联动设备的 target
@@ -74,16 +64,11 @@ namespace DevOperate
     /// </summary>
     [Serializable]
     [StructLayout(LayoutKind.Sequential)]
-    public class Hlpf
+    public class Hlpf : ProParam
     {
         public byte Bypass { get; set; }
         public uint Fc { get; set; }
         public byte Type { get; set; }
-
-        public object Clone()
-        {
-            return ProHelper.DeepClone(this);
-        }
 
         /// <summary>
         /// 把本对象相对 old 的改变带到联动设备的 target
@@ -99,7 +84,7 @@ namespace DevOperate
     /// </summary>
     [Serializable]
     [StructLayout(LayoutKind.Sequential)]
-    public class RmsDrc
+    public class RmsDrc : ProParam
     {
         public uint Attack { get; set; }
         public uint Hold { get; set; }
@@ -107,11 +92,6 @@ namespace DevOperate
         public uint Release { get; set; }
         public float Ratio { get; set; }
         public float Thrd { get; set; }
-
-        public object Clone()
-        {
-            return ProHelper.DeepClone(this);
-        }
 
         /// <summary>
         /// 把本对象相对 old 的改变带到联动设备的 target
@@ -127,18 +107,13 @@ namespace DevOperate
     /// </summary>
     [Serializable]
     [StructLayout(LayoutKind.Sequential)]
-    public class PeakDrc
+    public class PeakDrc : ProParam
     {
         public uint Hold { get; set; }
         public uint Knee { get; set; }
         public uint Release { get; set; }
         public float Ratio { get; set; }
         public float Thrd { get; set; }
-
-        public object Clone()
-        {
-            return ProHelper.DeepClone(this);
-        }
 
         /// <summary>
         /// 把本对象相对 old 的改变带到联动设备的 target
@@ -154,14 +129,9 @@ namespace DevOperate
     /// </summary>
     [Serializable]
     [StructLayout(LayoutKind.Sequential)]
-    public class Bypass
+    public class Bypass : ProParam
     {
         public uint BpValue { get; set; }
-
-        public object Clone()
-        {
-            return ProHelper.DeepClone(this);
-        }
 
         /// <summary>
         /// 把本对象相对 old 的改变带到联动设备的 target
@@ -177,16 +147,11 @@ namespace DevOperate
     /// </summary>
     [Serializable]
     [StructLayout(LayoutKind.Sequential)]
-    public class Mixer
+    public class Mixer : ProParam
     {
         public float Gain { get; set; }
         public byte Mute { get; set; }
         public byte Phase { get; set; }
-
-        public object Clone()
-        {
-            return ProHelper.DeepClone(this);
-        }
     }
 
     /// <summary>
@@ -194,17 +159,12 @@ namespace DevOperate
     /// </summary>
     [Serializable]
     [StructLayout(LayoutKind.Sequential)]
-    public class AutoMix_In_Set
+    public class AutoMix_In_Set : ProParam
     {
         public byte Mute { get; set; }
         public byte Auto { get; set; }
         public ushort Priority { get; set; }
         public float Pre_Gain { get; set; }
-
-        public object Clone()
-        {
-            return ProHelper.DeepClone(this);
-        }
     }
 
     /// <summary>
@@ -224,15 +184,10 @@ namespace DevOperate
     /// </summary>
     [Serializable]
     [StructLayout(LayoutKind.Sequential)]
-    public class Delay
+    public class Delay : ProParam
     {
         public byte Bypass { get; set; }
         public float Time { get; set; }
-
-        public object Clone()
-        {
-            return ProHelper.DeepClone(this);
-        }
 
         /// <summary>
         /// 把本对象相对 old 的改变带到联动设备的 target
@@ -270,16 +225,11 @@ namespace DevOperate
     /// </summary>
     [Serializable]
     [StructLayout(LayoutKind.Sequential)]
-    public class PhantomPower
+    public class PhantomPower : ProParam
     {
         public ushort Line { get; set; }
         public ushort SensitivityLevel { get; set; }
         public uint Power { get; set; }
-
-        public object Clone()
-        {
-            return ProHelper.DeepClone(this);
-        }
     }
 
     /// <summary>
@@ -287,14 +237,9 @@ namespace DevOperate
     /// </summary>
     [Serializable]
     [StructLayout(LayoutKind.Sequential)]
-    public class FeedBack
+    public class FeedBack : ProParam
     {
         public uint On_Off { get; set; }
-
-        public object Clone()
-        {
-            return ProHelper.DeepClone(this);
-        }
     }
 
     /// <summary>
@@ -302,14 +247,9 @@ namespace DevOperate
     /// </summary>
     [Serializable]
     [StructLayout(LayoutKind.Sequential)]
-    public class FeedBackLevel
+    public class FeedBackLevel : ProParam
     {
         public uint Level { get; set; }
-
-        public object Clone()
-        {
-            return ProHelper.DeepClone(this);
-        }
     }
 
     /// <summary>
@@ -317,14 +257,9 @@ namespace DevOperate
     /// </summary>
     [Serializable]
     [StructLayout(LayoutKind.Sequential)]
-    public class Switch
+    public class Switch : ProParam
     {
         public uint SwitchValue { get; set; }
-
-        public object Clone()
-        {
-            return ProHelper.DeepClone(this);
-        }
     }
 
     /// <summary>
@@ -332,7 +267,7 @@ namespace DevOperate
     /// </summary>
     [Serializable]
     [StructLayout(LayoutKind.Sequential)]
-    public class RemOut
+    public class RemOut : ProParam
     {
         public float remout1DelayValue { get; set; }
         public float remout2DelayValue { get; set; }
@@ -340,11 +275,6 @@ namespace DevOperate
         public float remout4DelayValue { get; set; }
         public float remout5DelayValue { get; set; }
         public float remout6DelayValue { get; set; }
-
-        public object Clone()
-        {
-            return ProHelper.DeepClone(this);
-        }
     }
 
     /// <summary>
@@ -362,16 +292,11 @@ namespace DevOperate
     /// </summary>
     [Serializable]
     [StructLayout(LayoutKind.Sequential)]
-    public class SineWave
+    public class SineWave : ProParam
     {
         public uint Freq { get; set; }
         public float Gain { get; set; }
         public byte OnOff { get; set; }
-
-        public object Clone()
-        {
-            return ProHelper.DeepClone(this);
-        }
     }
 
     /// <summary>
@@ -379,15 +304,10 @@ namespace DevOperate
     /// </summary>
     [Serializable]
     [StructLayout(LayoutKind.Sequential)]
-    public class PinkNoise
+    public class PinkNoise : ProParam
     {
         public float Gain { get; set; }
         public byte OnOff { get; set; }
-
-        public object Clone()
-        {
-            return ProHelper.DeepClone(this);
-        }
     }
 
     /// <summary>
@@ -395,15 +315,10 @@ namespace DevOperate
     /// </summary>
     [Serializable]
     [StructLayout(LayoutKind.Sequential)]
-    public class WhiteNoise
+    public class WhiteNoise : ProParam
     {
         public float Gain { get; set; }
         public byte OnOff { get; set; }
-
-        public object Clone()
-        {
-            return ProHelper.DeepClone(this);
-        }
     }
 
     /// <summary>
@@ -411,14 +326,9 @@ namespace DevOperate
     /// </summary>
     [Serializable]
     [StructLayout(LayoutKind.Sequential)]
-    public class RouteMode
+    public class RouteMode : ProParam
     {
         public uint Mode { get; set; }
-
-        public object Clone()
-        {
-            return ProHelper.DeepClone(this);
-        }
     }
 
     /// <summary>
@@ -531,17 +441,12 @@ namespace DevOperate
     /// </summary>
     [Serializable]
     [StructLayout(LayoutKind.Sequential)]
-    public class CameraChannelSet
+    public class CameraChannelSet : ProParam
     {
         public byte Priority { get; set; }
         public byte Protocol { get; set; }
         public byte Preset_Position { get; set; }
         public byte Camera_Address { get; set; }
-
-        public object Clone()
-        {
-            return ProHelper.DeepClone(this);
-        }
     }
     /// <summary>
     /// 输入模式
@@ -563,7 +468,7 @@ namespace DevOperate
     /// </summary>
     [Serializable]
     [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi)]
-    public class Chanel_Name_Set
+    public class Chanel_Name_Set : ProParam
     {
         [field: MarshalAs(UnmanagedType.ByValArray, SizeConst = 8)]
         public char[] Name { get; set; } = new char[8];
@@ -575,11 +480,6 @@ namespace DevOperate
         {
             get { return Name == null ? "" : new string(Name).Trim('\0').Trim(); }
         }
-
-        public object Clone()
-        {
-            return ProHelper.DeepClone(this);
-        }
     }
 
     /// <summary>
@@ -587,7 +487,7 @@ namespace DevOperate
     /// </summary>
     [Serializable]
     [StructLayout(LayoutKind.Sequential)]
-    public class CameraFunctionSet
+    public class CameraFunctionSet : ProParam
     {
         public float Thrd { get; set; }
         public uint Attack { get; set; }
@@ -608,11 +508,6 @@ namespace DevOperate
             if (bit == 0) return (byte)(Valid_Channel & ~(1 << index));
             return (byte)(Valid_Channel | (1 << index));
         }
-
-        public object Clone()
-        {
-            return ProHelper.DeepClone(this);
-        }
     }
 
     /// <summary>
@@ -620,7 +515,7 @@ namespace DevOperate
     /// </summary>
     [Serializable]
     [StructLayout(LayoutKind.Sequential)]
-    public class CameraStatusRead
+    public class CameraStatusRead : ProParam
     {
         public byte Act_Channel { get; set; }
         public byte Camera_Position { get; set; }
@@ -629,169 +524,104 @@ namespace DevOperate
         {
             return (byte)((Act_Channel >> index) & 1);
         }
-
-        public object Clone()
-        {
-            return ProHelper.DeepClone(this);
-        }
     }
 
     // 模块参数包：DevModule + 参数
 
     [Serializable]
     [StructLayout(LayoutKind.Sequential)]
-    public class ProGain
+    public class ProGain : ProParam
     {
         public DevModule DevModule { get; set; } = new DevModule();
         public Gain Gain { get; set; } = new Gain();
-
-        public object Clone()
-        {
-            return ProHelper.DeepClone(this);
-        }
     }
 
     [Serializable]
     [StructLayout(LayoutKind.Sequential)]
-    public class ProPeq
+    public class ProPeq : ProParam
     {
         public DevModule DevModule { get; set; } = new DevModule();
         public Peq Peq { get; set; } = new Peq();
-
-        public object Clone()
-        {
-            return ProHelper.DeepClone(this);
-        }
     }
 
     [Serializable]
     [StructLayout(LayoutKind.Sequential)]
-    public class ProHlpf
+    public class ProHlpf : ProParam
     {
         public DevModule DevModule { get; set; } = new DevModule();
         public Hlpf Hlpf { get; set; } = new Hlpf();
-
-        public object Clone()
-        {
-            return ProHelper.DeepClone(this);
-        }
     }
 
     [Serializable]
     [StructLayout(LayoutKind.Sequential)]
-    public class ProRmsDrc
+    public class ProRmsDrc : ProParam
     {
         public DevModule DevModule { get; set; } = new DevModule();
         public RmsDrc RmsDrc { get; set; } = new RmsDrc();
-
-        public object Clone()
-        {
-            return ProHelper.DeepClone(this);
-        }
     }
 
     [Serializable]
     [StructLayout(LayoutKind.Sequential)]
-    public class ProPeakDrc
+    public class ProPeakDrc : ProParam
     {
         public DevModule DevModule { get; set; } = new DevModule();
         public PeakDrc PeakDrc { get; set; } = new PeakDrc();
-
-        public object Clone()
-        {
-            return ProHelper.DeepClone(this);
-        }
     }
 
     [Serializable]
     [StructLayout(LayoutKind.Sequential)]
-    public class ProBypass
+    public class ProBypass : ProParam
     {
         public DevModule DevModule { get; set; } = new DevModule();
         public Bypass Bypass { get; set; } = new Bypass();
-
-        public object Clone()
-        {
-            return ProHelper.DeepClone(this);
-        }
     }
 
     [Serializable]
     [StructLayout(LayoutKind.Sequential)]
-    public class ProMixer
+    public class ProMixer : ProParam
     {
         public DevModule DevModule { get; set; } = new DevModule();
         public Mixer Mixer { get; set; } = new Mixer();
-
-        public object Clone()
-        {
-            return ProHelper.DeepClone(this);
-        }
     }
 
     [Serializable]
     [StructLayout(LayoutKind.Sequential)]
-    public class ProAutoMix_In_Set
+    public class ProAutoMix_In_Set : ProParam
     {
         public DevModule DevModule { get; set; } = new DevModule();
         public AutoMix_In_Set Mixer { get; set; } = new AutoMix_In_Set();
-
-        public object Clone()
-        {
-            return ProHelper.DeepClone(this);
-        }
     }
 
     [Serializable]
     [StructLayout(LayoutKind.Sequential)]
-    public class ProAutoMix_Out_Set
+    public class ProAutoMix_Out_Set : ProParam
     {
         public DevModule DevModule { get; set; } = new DevModule();
         public AutoMix_Out_Set Mixer { get; set; } = new AutoMix_Out_Set();
-
-        public object Clone()
-        {
-            return ProHelper.DeepClone(this);
-        }
     }
 
     [Serializable]
     [StructLayout(LayoutKind.Sequential)]
-    public class ProChanel_Name_Set
+    public class ProChanel_Name_Set : ProParam
     {
         public DevModule DevModule { get; set; } = new DevModule();
         public Chanel_Name_Set Chanel_Name_Set { get; set; } = new Chanel_Name_Set();
-
-        public object Clone()
-        {
-            return ProHelper.DeepClone(this);
-        }
     }
 
     [Serializable]
     [StructLayout(LayoutKind.Sequential)]
-    public class ProDelay
+    public class ProDelay : ProParam
     {
         public DevModule DevModule { get; set; } = new DevModule();
         public Delay Delay { get; set; } = new Delay();
-
-        public object Clone()
-        {
-            return ProHelper.DeepClone(this);
-        }
     }
 
     [Serializable]
     [StructLayout(LayoutKind.Sequential)]
-    public class ProInputMode
+    public class ProInputMode : ProParam
     {
         public DevModule DevModule { get; set; } = new DevModule();
         public InputMode InputMode { get; set; } = new InputMode();
-
-        public object Clone()
-        {
-            return ProHelper.DeepClone(this);
-        }
     }
 
     [Serializable]
@@ -812,67 +642,42 @@ namespace DevOperate
 
     [Serializable]
     [StructLayout(LayoutKind.Sequential)]
-    public class ProPhantomPower
+    public class ProPhantomPower : ProParam
     {
         public DevModule DevModule { get; set; } = new DevModule();
         public PhantomPower PhantomPower { get; set; } = new PhantomPower();
-
-        public object Clone()
-        {
-            return ProHelper.DeepClone(this);
-        }
     }
 
     [Serializable]
     [StructLayout(LayoutKind.Sequential)]
-    public class ProFeedBack
+    public class ProFeedBack : ProParam
     {
         public DevModule DevModule { get; set; } = new DevModule();
         public FeedBack FeedBack { get; set; } = new FeedBack();
-
-        public object Clone()
-        {
-            return ProHelper.DeepClone(this);
-        }
     }
 
     [Serializable]
     [StructLayout(LayoutKind.Sequential)]
-    public class ProFeedBackLevel
+    public class ProFeedBackLevel : ProParam
     {
         public DevModule DevModule { get; set; } = new DevModule();
         public FeedBackLevel FeedBackLevel { get; set; } = new FeedBackLevel();
-
-        public object Clone()
-        {
-            return ProHelper.DeepClone(this);
-        }
     }
 
     [Serializable]
     [StructLayout(LayoutKind.Sequential)]
-    public class ProSwitch
+    public class ProSwitch : ProParam
     {
         public DevModule DevModule { get; set; } = new DevModule();
         public Switch Switch { get; set; } = new Switch();
-
-        public object Clone()
-        {
-            return ProHelper.DeepClone(this);
-        }
     }
 
     [Serializable]
     [StructLayout(LayoutKind.Sequential)]
-    public class ProRemOut
+    public class ProRemOut : ProParam
     {
         public DevModule DevModule { get; set; } = new DevModule();
         public RemOut RemOut { get; set; } = new RemOut();
-
-        public object Clone()
-        {
-            return ProHelper.DeepClone(this);
-        }
     }
 
     [Serializable]
@@ -885,54 +690,34 @@ namespace DevOperate
 
     [Serializable]
     [StructLayout(LayoutKind.Sequential)]
-    public class ProSineWave
+    public class ProSineWave : ProParam
     {
         public DevModule DevModule { get; set; } = new DevModule();
         public SineWave SineWave { get; set; } = new SineWave();
-
-        public object Clone()
-        {
-            return ProHelper.DeepClone(this);
-        }
     }
 
     [Serializable]
     [StructLayout(LayoutKind.Sequential)]
-    public class ProPinkNoise
+    public class ProPinkNoise : ProParam
     {
         public DevModule DevModule { get; set; } = new DevModule();
         public PinkNoise PinkNoise { get; set; } = new PinkNoise();
-
-        public object Clone()
-        {
-            return ProHelper.DeepClone(this);
-        }
     }
 
     [Serializable]
     [StructLayout(LayoutKind.Sequential)]
-    public class ProWhiteNoise
+    public class ProWhiteNoise : ProParam
     {
         public DevModule DevModule { get; set; } = new DevModule();
         public WhiteNoise WhiteNoise { get; set; } = new WhiteNoise();
-
-        public object Clone()
-        {
-            return ProHelper.DeepClone(this);
-        }
     }
 
     [Serializable]
     [StructLayout(LayoutKind.Sequential)]
-    public class ProRouteMode
+    public class ProRouteMode : ProParam
     {
         public DevModule DevModule { get; set; } = new DevModule();
         public RouteMode DevRoute { get; set; } = new RouteMode();
-
-        public object Clone()
-        {
-            return ProHelper.DeepClone(this);
-        }
     }
 
     [Serializable]
@@ -1009,40 +794,25 @@ namespace DevOperate
 
     [Serializable]
     [StructLayout(LayoutKind.Sequential)]
-    public class ProCameraChannelSet
+    public class ProCameraChannelSet : ProParam
     {
         public DevModule DevModule { get; set; } = new DevModule();
         public CameraChannelSet CameraChannelSet { get; set; } = new CameraChannelSet();
-
-        public object Clone()
-        {
-            return ProHelper.DeepClone(this);
-        }
     }
 
     [Serializable]
     [StructLayout(LayoutKind.Sequential)]
-    public class ProCameraFunctionSet
+    public class ProCameraFunctionSet : ProParam
     {
         public DevModule DevModule { get; set; } = new DevModule();
         public CameraFunctionSet CameraFuncSet { get; set; } = new CameraFunctionSet();
-
-        public object Clone()
-        {
-            return ProHelper.DeepClone(this);
-        }
     }
 
     [Serializable]
     [StructLayout(LayoutKind.Sequential)]
-    public class ProCameraStatusRead
+    public class ProCameraStatusRead : ProParam
     {
         public DevModule DevModule { get; set; } = new DevModule();
         public CameraStatusRead CameraStatusRead { get; set; } = new CameraStatusRead();
-
-        public object Clone()
-        {
-            return ProHelper.DeepClone(this);
-        }
     }
 }
