@@ -29,6 +29,25 @@ namespace DeviceStandIn
         public static TcpListener StartTcp(Device dev, IPAddress ip, int port)
         {
             TcpListener listener = new TcpListener(ip, port);
+            Serve(listener, ns =>
+            {
+                FrameReader reader = new FrameReader();
+                byte[] buf = new byte[4096];
+                int n;
+                while ((n = ns.Read(buf, 0, buf.Length)) > 0)
+                    foreach (byte[] req in reader.Push(buf, n))
+                    {
+                        byte[] ans = dev.Handle(req, Frame.MagicNet);
+                        if (ans != null)
+                            ns.Write(ans, 0, ans.Length);
+                    }
+            });
+            return listener;
+        }
+
+        /// <summary>Accepts connections on the listener and runs one session per client.</summary>
+        static void Serve(TcpListener listener, Action<NetworkStream> session)
+        {
             listener.Start();
             Run(() =>
             {
@@ -39,23 +58,10 @@ namespace DeviceStandIn
                     Run(() =>
                     {
                         using (client)
-                        {
-                            NetworkStream ns = client.GetStream();
-                            FrameReader reader = new FrameReader();
-                            byte[] buf = new byte[4096];
-                            int n;
-                            while ((n = ns.Read(buf, 0, buf.Length)) > 0)
-                                foreach (byte[] req in reader.Push(buf, n))
-                                {
-                                    byte[] ans = dev.Handle(req, Frame.MagicNet);
-                                    if (ans != null)
-                                        ns.Write(ans, 0, ans.Length);
-                                }
-                        }
+                            session(client.GetStream());
                     });
                 }
             });
-            return listener;
         }
 
         /// <summary>UDP server: one frame per datagram, answered to the sender.</summary>
@@ -97,34 +103,20 @@ namespace DeviceStandIn
         /// <summary>USB: 64-byte HID reports carried over a loopback socket (stubs/UsbHidPort).</summary>
         public static void StartUsb(Device dev, int port)
         {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, port);
-            listener.Start();
-            Run(() =>
+            Serve(new TcpListener(IPAddress.Loopback, port), ns =>
             {
-                while (true)
-                {
-                    TcpClient client = listener.AcceptTcpClient();
-                    client.NoDelay = true;
-                    Run(() =>
+                FrameReader reader = new FrameReader();
+                byte[] report = new byte[64];
+                while (ReadAll(ns, report))
+                    foreach (byte[] req in reader.Push(report, report.Length))
                     {
-                        using (client)
-                        {
-                            NetworkStream ns = client.GetStream();
-                            FrameReader reader = new FrameReader();
-                            byte[] report = new byte[64];
-                            while (ReadAll(ns, report))
-                                foreach (byte[] req in reader.Push(report, report.Length))
-                                {
-                                    byte[] ans = dev.Handle(req, Frame.MagicSerial);
-                                    if (ans == null)
-                                        continue;
-                                    byte[] padded = new byte[(ans.Length + 63) / 64 * 64];
-                                    ans.CopyTo(padded, 0);
-                                    ns.Write(padded, 0, padded.Length);
-                                }
-                        }
-                    });
-                }
+                        byte[] ans = dev.Handle(req, Frame.MagicSerial);
+                        if (ans == null)
+                            continue;
+                        byte[] padded = new byte[(ans.Length + 63) / 64 * 64];
+                        ans.CopyTo(padded, 0);
+                        ns.Write(padded, 0, padded.Length);
+                    }
             });
         }
 
