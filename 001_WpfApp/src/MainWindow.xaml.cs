@@ -879,7 +879,7 @@ namespace WpfApp
                 }
 
                 // If ProjectDt is null nothing is cleared and the method still returns true.
-                if (CSysMess.CurDevRow != null) CSysMess.CurDevRow = null;
+                SelectedItem = null;
                 devicePanel.Children.Clear();
                 _deviceMap.Clear();
                 DevOperate.DataSend.DevFrameList.Clear();
@@ -2154,7 +2154,7 @@ namespace WpfApp
         }
 
         #region 用于窗体拉伸的相关函数
-        public double WidthScale { get { return this.Width / Grid_1.Width; } }//界面拉伸
+        public double WidthScale { get { return this.Width / OriWidth; } }//界面拉伸
 
         public double OriWidth { get; set; } //拉伸界面使用
 

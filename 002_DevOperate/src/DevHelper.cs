@@ -2249,7 +2249,7 @@ namespace DevOperate
         }
         #endregion
 
-        private static Dictionary<string, ProSignal_Presence> InitSignalPresence(DataTable mdDt, DataTable defVarDt)
+        public static Dictionary<string, ProSignal_Presence> InitSignalPresence(DataTable mdDt, DataTable defVarDt)
         {
             Dictionary<string, ProSignal_Presence> investigationList = new Dictionary<string, ProSignal_Presence>();
 

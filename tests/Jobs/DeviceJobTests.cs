@@ -61,7 +61,7 @@ namespace Tests.Jobs
             dr["unit"] = "DA3024A";
             dr["read"] = "F";
             mess = (DevMess)dr["mess"];
-            Assert.True(TcpSend.ConnectTCP("127.0.0.1", device.Port));
+            Rig.Until(() => TcpSend.ConnectTCP("127.0.0.1", device.Port), 5000);
         }
 
         public void Dispose()
@@ -334,7 +334,7 @@ namespace Tests.Jobs
                 TcpSend.CloseTCP("127.0.0.1");
                 DataRow row = Rig.AddOnlineDevice("127.0.0.2", CSysMess.Prototype.TCP);
                 DevMess m = (DevMess)row["mess"];
-                Assert.True(TcpSend.ConnectTCP("127.0.0.2", port));
+                Rig.Until(() => TcpSend.ConnectTCP("127.0.0.2", port), 5000);
                 m.GainList["In1"].Gain.Mute = 1;
                 Await(1, () => FrameBuild.UpdateAm(row, m.GainList["In1"]));
                 Await(1, () => FrameBuild.BuildFrame(row, m.SignalPresence["In0"], CFunIndex.fSignalPresence_Read, false));

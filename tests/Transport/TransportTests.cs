@@ -73,7 +73,7 @@ namespace Tests.Transport
                 string guid = dr["guid"].ToString();
                 Rig.FindReadWriteMonitor(dev, guid, CSysMess.Prototype.TCP, () =>
                 {
-                    Assert.True(TcpSend.ConnectTCP(para.IP, para.PortNo));
+                    Rig.Until(() => TcpSend.ConnectTCP(para.IP, para.PortNo), 5000);
                     FrameBuild.Broadcast(guid, false);
                 });
             }
@@ -281,7 +281,7 @@ namespace Tests.Transport
                 Rig.NewProject(CSysMess.Prototype.TCP);
                 DataRow dr = Rig.AddOnlineDevice("127.0.0.1", CSysMess.Prototype.TCP);
                 DevMess mess = (DevMess)dr["mess"];
-                Assert.True(TcpSend.ConnectTCP("127.0.0.1", ((IPEndPoint)peer.LocalEndpoint).Port));
+                Rig.Until(() => TcpSend.ConnectTCP("127.0.0.1", ((IPEndPoint)peer.LocalEndpoint).Port), 5000);
                 FrameBuild.BuildFrame(dr, mess.GainList["In0"], CFunIndex.PresetTotalInfo, false);
                 Rig.Until(() => !mess.Online && requests == 3, 8000);
                 Thread.Sleep(500);

@@ -101,6 +101,8 @@ namespace Tests.WpfApp
             Assert.Equal(new object[] { (byte)1, (byte)0, -12.5f, "Main" },
                          new object[] { m.GainList["In1"].Gain.Mute, m.GainList["In0"].Gain.Mute, m.GainList["Out3"].Gain.Value, m.OutputNames["Out0"] });
             Assert.Equal(4, ((DevMess)CSysMess.ProjectDt.Rows[1]["mess"]).OutputNum);
+            // the DA3044's signal lights come from its model tables (the file holds none)
+            Assert.Equal(new[] { "In0", "In1", "In2", "In3", "Out0", "Out1", "Out2", "Out3" }, ((DevMess)CSysMess.ProjectDt.Rows[1]["mess"]).SignalPresence.Keys);
         }
 
         [Fact]

@@ -508,6 +508,8 @@ namespace WpfApp.Form
             base.OnDeviceChanged(guid, dr, mess);
             if (CSysMess.CurInterface != DevInterface.NetSACN && CSysMess.CurInterface != DevInterface.FatSAP) return;
             if (dr == null) return;
+            this.Channel = this.ChannelType == "In" ? FrmBase.InChannel : FrmBase.OutChannel;
+            this.myEq.Channel = this.Channel;
 
             Dictionary<string, bool> visible = new Dictionary<string, bool>();
             Dictionary<string, string> channelNames = this.ChannelType == "In" ? mess.InputNames : mess.OutputNames;

@@ -581,6 +581,7 @@ namespace WpfApp.Operation
             mess.AutoMixOut = ps.AutoMixOut;
             mess.G_Gain = ps.G_Gain;
             mess.NoiseMux = ps.NoiseMux;
+            mess.SignalPresence = DevHelper.InitSignalPresence(CSysMess.ModuleDt[ps.Proid], CSysMess.DefValueDt[ps.Proid]);
             for (int i = 0; i < ps.InputModeList.Length; i++)
             {
                 mess.InputModeList.Add(ps.InputModeNameList[i], ps.InputModeList[i]);

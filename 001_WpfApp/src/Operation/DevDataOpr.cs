@@ -596,7 +596,7 @@ namespace WpfApp.Operation
                     hasServ = true;
                     _readMark = ReadMark.SaveFact;
                     IsRead = true;
-                    startPre = (byte)i;
+                    _presentNo = startPre = (byte)i;
                     dm.PresetIndex = startPre;
                     _tempDic = AppCommon.GetDevParam(CSysMess.CurDevRow, CFunIndex.PresetTotalInfo, startPre, false);
                     FrameBuild.EnqueueDevFrame(CSysMess.CurDevRow["guid"].ToString(), _tempDic.Dequeue());

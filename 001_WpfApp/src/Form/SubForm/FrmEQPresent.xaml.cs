@@ -102,7 +102,7 @@ namespace WpfApp.Form.SubForm
             frm.ShowDialog();
             if (frm.DialogResult == true)
             {
-                SavePresent(DataOpr.ToInt32(colItem.Index,0)-1, frm.Text, isRename, DataOpr.ToString(colItem.Tag, "{0}", ""));
+                colItem.Tag = SavePresent(DataOpr.ToInt32(colItem.Index,0)-1, frm.Text, isRename, DataOpr.ToString(colItem.Tag, "{0}", ""));
                 colItem.RectBrush = usingBrush;
                 colItem.Text = frm.Text;
             }
@@ -111,9 +111,9 @@ namespace WpfApp.Form.SubForm
         /// <summary>
         /// idx is the 0-based slot. Without isRename, the current device settings are captured;
         /// with it, the stored model is written again under the new name. A file name already in
-        /// use is refused with a tip.
+        /// use is refused with a tip. Returns the file the slot now holds ("" when none).
         /// </summary>
-        private void SavePresent(int idx, string text, bool isRename, string savePath)
+        private string SavePresent(int idx, string text, bool isRename, string savePath)
         {
             DataRow curDevrow = CSysMess.CurDevRow;
             DevMess curDev = CSysMess.CurMess;
@@ -126,7 +126,7 @@ namespace WpfApp.Form.SubForm
                 {
                     if (!System.IO.File.Exists(savePath))
                     {
-                        AppCommon.ShowTips("M0013"); return;
+                        AppCommon.ShowTips("M0013"); return savePath;
                     }
                     else
                     {
@@ -191,9 +191,10 @@ namespace WpfApp.Form.SubForm
                 result = CCommon.SaveEqPreset(model, savePath);
                 if (result)
                 {
-                    return;
+                    return savePath;
                 }
             }
+            return "";
         }
 
         /// <summary>
@@ -329,7 +330,7 @@ namespace WpfApp.Form.SubForm
             frm.ShowDialog();
             if (frm.DialogResult == true)
             {
-                SavePresent(DataOpr.ToInt32(colItem.Index, 0) - 1, frm.Text, isRename, DataOpr.ToString(colItem.Tag, "{0}", ""));
+                colItem.Tag = SavePresent(DataOpr.ToInt32(colItem.Index, 0) - 1, frm.Text, isRename, DataOpr.ToString(colItem.Tag, "{0}", ""));
                 colItem.RectBrush = usingBrush;
                 colItem.Text = frm.Text;
             }

@@ -55,7 +55,7 @@ namespace WpfApp.Form.SubForm
                 // Moving focus to the window raises LostFocus, which stores the text above.
                 txtin.KeyDown += (s1, e1) =>
                 {
-                    this.Focus();
+                    if (e1.Key == System.Windows.Input.Key.Return) this.Focus();
                 };
                 System.Windows.Controls.Grid.SetColumn(txtin, 2);
                 System.Windows.Controls.Grid.SetRow(txtin, inindex);
@@ -83,7 +83,7 @@ namespace WpfApp.Form.SubForm
                 };
                 txtin.KeyDown += (s1, e1) =>
                 {
-                    this.Focus();
+                    if (e1.Key == System.Windows.Input.Key.Return) this.Focus();
                 };
                 System.Windows.Controls.Grid.SetColumn(txtin, 2);
                 System.Windows.Controls.Grid.SetRow(txtin, outindex);
