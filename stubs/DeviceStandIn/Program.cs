@@ -4,7 +4,10 @@
 //
 //   mono DeviceStandIn.exe <model> [--ip 127.0.0.1] [--tcp PORT] [--udp PORT] [--scan PORT]
 //        [--usb PORT] [--serial DEVICE] [--baud 115200] [--cpuid N] [--addr N] [--name TEXT]
-//        [--mac AA-BB-CC-DD-EE-FF] [--net]
+//        [--mac AA-BB-CC-DD-EE-FF] [--net] [--dante PORT]
+//
+// With --dante it is also a Dante device for stubs/dante (Dante.cs) on that UDP port; its control
+// link is then the --udp one (8081 for the program's Dante search).
 //
 // It prints "READY" once its links are open and runs until its standard input closes.
 using System;
@@ -54,7 +57,7 @@ namespace DeviceStandIn
             if (opt.ContainsKey("udp"))
                 udp = Servers.StartUdp(dev, IPAddress.Parse(para.IP), int.Parse(opt["udp"]));
             // a restart opens the network link again with the module's new address and port
-            dev.Module.Restarted += () =>
+            Action relink = () =>
             {
                 if (tcp != null) tcp.Stop();
                 if (udp != null) udp.Close();
@@ -65,8 +68,15 @@ namespace DeviceStandIn
                 else
                     udp = Servers.StartUdp(dev, IPAddress.Parse(para.IP), para.PortNo);
             };
+            dev.Module.Restarted += relink;
             if (opt.ContainsKey("scan"))
-                Servers.StartScan(dev, int.Parse(opt["scan"]));
+                Servers.StartDatagram(int.Parse(opt["scan"]), dev.Module.Handle, dev.Module.AfterAnswer);
+            if (opt.ContainsKey("dante"))
+            {
+                DanteModule dante = new DanteModule(dev);
+                dante.Reset += relink;
+                Servers.StartDatagram(int.Parse(opt["dante"]), dante.Handle, () => { });
+            }
             if (opt.ContainsKey("usb"))
                 Servers.StartUsb(dev, int.Parse(opt["usb"]));
             System.IO.Ports.SerialPort serial = null;

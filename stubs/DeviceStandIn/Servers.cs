@@ -82,8 +82,12 @@ namespace DeviceStandIn
             return udp;
         }
 
-        /// <summary>Network-module search and settings (see DevOperate.ScanNetWorkDev).</summary>
-        public static void StartScan(Device dev, int port)
+        /// <summary>
+        /// A datagram service on every address (broadcasts reach it): the network-module search
+        /// and settings (see DevOperate.ScanNetWorkDev), the Dante role (Dante.cs). `after` runs
+        /// once the answer is sent.
+        /// </summary>
+        public static void StartDatagram(int port, Func<byte[], byte[]> handle, Action after)
         {
             UdpClient udp = new UdpClient(new IPEndPoint(IPAddress.Any, port));
             Run(() =>
@@ -92,10 +96,10 @@ namespace DeviceStandIn
                 {
                     IPEndPoint from = new IPEndPoint(IPAddress.Any, 0);
                     byte[] req = udp.Receive(ref from);
-                    byte[] ans = dev.Module.Handle(req);
+                    byte[] ans = handle(req);
                     if (ans != null)
                         udp.Send(ans, ans.Length, from);
-                    dev.Module.AfterAnswer();
+                    after();
                 }
             });
         }
