@@ -209,6 +209,8 @@ namespace WpfApp.Control
                     BezierSegment f1 = new BezierSegment(Points[1], Points[1], p2, true);
                     pf.Segments.Add(f1);
                     pf.Segments.Add(new LineSegment(Points[2], true));
+                    for (int i = 3; i < Points.Count; i++)
+                        pf.Segments.Add(new LineSegment(Points[i], true));
                 }
                 else
                 {
