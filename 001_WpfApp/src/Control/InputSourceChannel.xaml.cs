@@ -117,6 +117,8 @@ namespace WpfApp.Control
         /// </summary>
         private void InputSourceChannel_Loaded(object sender, RoutedEventArgs e)
         {
+            arrMap.Clear();
+            arrMapNoDante.Clear();
             foreach (var item in WpfApp.Form.FrmInput.InputSourceNames)
             {
                 if (item.Value != "SPDIF")
@@ -134,6 +136,7 @@ namespace WpfApp.Control
                 maps = arrMap;
             else
                 maps = arrMapNoDante;
+            comSource.SelectionChanged -= comSource_SelectionChanged;
             comSource.Items.Clear();
             foreach (var item in maps)
             {
