@@ -239,6 +239,7 @@ namespace WpfApp.Control
                         hlpf = (ProHlpf)mess.LpfList[Channel].Clone();
                     if (hlpf.Hlpf.Bypass != item.Bypass || hlpf.Hlpf.Fc != item.Fc)
                     {
+                        hlpf.Hlpf.Bypass = item.Bypass;
                         hlpf.Hlpf.Fc = (uint)item.Fc;
                         if (item.HorL == "H")
                             mess.HpfList[Channel] = hlpf;
