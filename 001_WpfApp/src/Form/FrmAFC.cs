@@ -84,6 +84,7 @@ namespace WpfApp.Form
                 {
                     foreach (var ctl in mess.FeedBackList)
                     {
+                        if (!mess.FeedBackLevelList.ContainsKey(ctl.Key)) continue;
                         // An On_Off of 0 is what the home page and the buttons treat as
                         // suppression active.
                         MainWindow.Form.homePage.ResetAFC(ctl.Key, mess.FeedBackList[ctl.Key].FeedBack.On_Off == 0u, mess.FeedBackLevelList[ctl.Key].FeedBackLevel.Level);
@@ -122,9 +123,12 @@ namespace WpfApp.Form
                     {
                         this.btn1.Visibility = this.btn2.Visibility = System.Windows.Visibility.Hidden;
                     }
-                    // The level entry is read here without a key check, so it must exist whenever
-                    // the on/off entry does.
-                    MainWindow.Form.homePage.ResetAFC(InChannel, mess.FeedBackList[InChannel].FeedBack.On_Off == 0u, mess.FeedBackLevelList[InChannel].FeedBackLevel.Level);
+                    else
+                    {
+                        this.btn1.Visibility = this.btn2.Visibility = System.Windows.Visibility.Visible;
+                        // The level entry is read here only when it exists for the channel.
+                        MainWindow.Form.homePage.ResetAFC(InChannel, mess.FeedBackList[InChannel].FeedBack.On_Off == 0u, mess.FeedBackLevelList[InChannel].FeedBackLevel.Level);
+                    }
                 }
                 myGrid.Channel = mess.InputNames[InChannel];
             }
