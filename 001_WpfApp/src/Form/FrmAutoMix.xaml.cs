@@ -247,9 +247,11 @@ namespace WpfApp.Form
             sliderGain.Step = DataOpr.ToFloat(curr[0]["step"], 0f);
             sliderTime.Step = DataOpr.ToUint32(currt[0]["step"], 0u);
             sliderRatio.Step = DataOpr.ToFloat(currs[0]["step"], 0f);
-            // Tags follow MixerList enumeration order. More than eight matches overflow
-            // AutoOutList, and with fewer, ResetButton reads a Tag that was never set.
-            var pp = dm.MixerList.Where(d => d.Key.Contains("AutoMix-Out"));
+            // Tags follow MixerList enumeration order. Matches beyond the last button are not
+            // shown, and buttons without a match keep a null Tag.
+            var pp = dm.MixerList.Where(d => d.Key.Contains("AutoMix-Out")).Take(AutoOutList.Length);
+            foreach (var b in AutoOutList)
+                b.Tag = null;
             int i = 0;
             foreach (var p in pp)
             {
@@ -335,8 +337,9 @@ namespace WpfApp.Form
         {
             foreach (var item in AutoOutList)
             {
-                // Every button needs a Tag that is a key of MixerList, or this throws.
-                item.IsSelected = CurMess.MixerList[item.Tag.ToString()].Mixer.Mute == 1;
+                // A button whose Tag is not a key of MixerList shows as not selected.
+                item.IsSelected = item.Tag != null && CurMess.MixerList.ContainsKey(item.Tag.ToString())
+                    && CurMess.MixerList[item.Tag.ToString()].Mixer.Mute == 1;
             }
             foreach (AutoMixChannel item in grdAutoMixIn.Children)
             {
