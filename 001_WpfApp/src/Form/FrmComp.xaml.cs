@@ -359,7 +359,7 @@ namespace WpfApp.Form
             if (chanLink)
                 ss = FrameBuild.IsLink(CurRow, outchannel, "Out", "COMPRESSOR", "ByPass");
             else
-                ss = new string[] { OutChannel };
+                ss = new string[] { outchannel };
             foreach (var key in ss)
             {
                 Bypass oldby = (Bypass)CurMess.CompBypassList[key].Bypass.Clone();
