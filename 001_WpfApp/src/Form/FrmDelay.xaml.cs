@@ -698,6 +698,8 @@ namespace WpfApp.Form
         {
             SelectableButton btn = sender as SelectableButton;
             string channel = ChannelType + btn.Name.Replace("btnRefreshChn", "");
+            if (CurRow == null || CurMess == null || !txtsliderMap.ContainsKey(channel))
+                return;
             // The slider goes back to defTime before SetDelayBypass writes defBypass, so both
             // parts of the channel return to the device defaults.
             txtsliderMap[channel].Value = defTime;
