@@ -1145,7 +1145,7 @@ namespace WpfApp.Form
                             // Refreshes the editor fields when the selected band was just reset.
                             Eq_EqItemChanged(Eq.CurrEqItem);
                         }
-                        this.UpdateEQ(this.Channel, this.ChannelType, this.oldEQ[j], "", j);
+                        this.UpdateEQ(this.Channel, this.ChannelType, peq, "", j);
                     }
                     myEq.Redraw();
                 }
