@@ -111,6 +111,7 @@ namespace WpfApp.Form
         private SelectableButton _btnMax = null;
         private SelectableButton _btnClose = null;
         private Border _borderTitle = null;
+        private bool _handlersAttached = false;
 
         public event Action PopWindow = null;
 
@@ -129,6 +130,9 @@ namespace WpfApp.Form
         {
 
             this.ApplyTemplate();
+            if (_handlersAttached)
+                return;
+            _handlersAttached = true;
             if (btnClose != null)
             {
                 // Expects to sit in the template of an FrmBase. Closing only collapses that panel,
