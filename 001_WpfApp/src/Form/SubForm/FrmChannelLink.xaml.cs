@@ -256,6 +256,7 @@ namespace WpfApp.Form.SubForm
             {
                 paramstrold = paramstr;
                 AppCommon.ShowTips("M0064"); // 请至少选择一项模块
+                _editing = false;
             }
             else
             {
@@ -290,6 +291,7 @@ namespace WpfApp.Form.SubForm
                 }
             }
 
+            _editing = false;
             cbxParams_Checked(null, new RoutedEventArgs());
 
             _editing = false;
