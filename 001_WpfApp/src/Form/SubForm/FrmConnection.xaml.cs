@@ -60,8 +60,13 @@ namespace WpfApp.Form.SubForm
                 CSysMess.Port = comPort.Text;
                 // AddCom writes the rate as, for example, "115200 bps", and the suffix is stripped
                 // so that "115200" parses. The box is editable, so text that is not a whole number
-                // makes Convert.ToInt32 throw.
-                CSysMess.BaudRate = Convert.ToInt32(comBaute.Text.Replace(" bps", ""));
+                // is rejected and the dialog stays open.
+                int baudRate;
+                if (!int.TryParse(comBaute.Text.Replace(" bps", ""), out baudRate))
+                {
+                    AppCommon.ShowTips("M0004"); return;
+                }
+                CSysMess.BaudRate = baudRate;
                 // Settings are saved and the dialog closes only after the port opens. On failure
                 // the dialog stays open, though CSysMess.Port and BaudRate already hold the new
                 // values.
@@ -222,7 +227,9 @@ namespace WpfApp.Form.SubForm
             txtPort.Visibility = btn == btnUDP ? Visibility.Hidden : Visibility.Visible;
 
             comPrimary.Visibility = btn != btnUDP ? Visibility.Hidden : Visibility.Visible;
+            comSecond.Visibility = btn != btnUDP ? Visibility.Hidden : Visibility.Visible;
             txtPrimary.Visibility = btn != btnUDP ? Visibility.Hidden : Visibility.Visible;
+            txtSecond.Visibility = btn != btnUDP ? Visibility.Hidden : Visibility.Visible;
             grdCom.IsEnabled = btnCOM.IsSelected || btnUDP.IsSelected;
         }
 
