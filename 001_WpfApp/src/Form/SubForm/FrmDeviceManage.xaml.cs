@@ -334,6 +334,8 @@ namespace WpfApp.Form.SubForm
                     if (!InputValidate())
                     {
                         AppCommon.ShowTips("M0079");
+                        DanteOpr.DanteCallbackEvnet -= this.DanteOpr_SetDanteCallbackEvnet;
+                        DanteOpr.StopListener();
                         return;
                     }
                     netDev.Gateway = txtGateWay.Text;
@@ -353,6 +355,7 @@ namespace WpfApp.Form.SubForm
             else if (DataOpr.ToString(dr["PortType"], "{0}", "") == "5")
             {
 
+                if (!NetDevList.ContainsKey(curRow["ip"].ToString())) return;
                 NetDev netDev = NetDevList[curRow["ip"].ToString()];
                 if (!InputValidate())
                 {
@@ -458,9 +461,9 @@ namespace WpfApp.Form.SubForm
                 if (!string.IsNullOrEmpty(deviceList) && deviceList.Trim().Length > 0)
                 {
                     string[] devs = deviceList.Split(';');
-                    // For port type "3", the rename stops when the name is already in the browsed
-                    // list, which is split on ';'.
-                    if (devs.Contains(devName))
+                    // For port type "3", the rename stops when another device in the browsed
+                    // list, which is split on ';', already has the name.
+                    if (devs.Contains(devName.TrimEnd('\0')) && devName.TrimEnd('\0') != curRow["devname"].ToString())
                     {
                         AppCommon.ShowTips("M0090");
                         return;
