@@ -129,11 +129,14 @@ namespace WpfApp.Form.SubForm
         {
             // Handlers are detached before closing so later updater events no longer reach this
             // window's controls.
-            UpdateOpr.MessTextChanged -= UpdateOpr_MessTextChanged;
-            UpdateOpr.BarMaximumChanged -= UpdateOpr_BarMaximumChanged;
-            UpdateOpr.BarValueChanged -= UpdateOpr_BarValueChanged;
-            UpdateOpr.BinPathTextChanged -= UpdateOpr_BinPathTextChanged;
-            UpdateOpr.UpdateTextChanged -= UpdateOpr_UpdateTextChanged;
+            if (UpdateOpr != null)
+            {
+                UpdateOpr.MessTextChanged -= UpdateOpr_MessTextChanged;
+                UpdateOpr.BarMaximumChanged -= UpdateOpr_BarMaximumChanged;
+                UpdateOpr.BarValueChanged -= UpdateOpr_BarValueChanged;
+                UpdateOpr.BinPathTextChanged -= UpdateOpr_BinPathTextChanged;
+                UpdateOpr.UpdateTextChanged -= UpdateOpr_UpdateTextChanged;
+            }
             
             this.Close();
         }
