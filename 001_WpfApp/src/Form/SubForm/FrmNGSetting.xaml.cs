@@ -115,13 +115,26 @@ namespace WpfApp.Form.SubForm
 
         private void btnOK_Click(object sender, RoutedEventArgs e)
         {
+            List<MicNoiseGate> newList;
+            try
+            {
+                newList = generalMicNgList();
+            }
+            catch (FormatException)
+            {
+                return;
+            }
+            catch (OverflowException)
+            {
+                return;
+            }
             // In a WPF modal window, setting DialogResult starts closing the window. The save
             // lines below still run in this handler.
             DialogResult = true;
             if (CSysMess.SystemSet.MicNG != null) CSysMess.SystemSet.MicNG.Clear();
             // Always replaces the list with exactly three gates, in the order Line, Mic0,
             // Mic2Beam.
-            CSysMess.SystemSet.MicNG = generalMicNgList();
+            CSysMess.SystemSet.MicNG = newList;
             CCommon.SaveSystemSet();
             this.Close();
         }
