@@ -29,6 +29,7 @@ namespace WpfApp.Form.SubForm
         private LinkOpr _unionOpr;
 
         private MyTreeViewItem tviNewGrp = null;
+        private System.Data.DataTable _groupDtBackup = null;
 
         public FrmNetLink()
         {
@@ -58,6 +59,8 @@ namespace WpfApp.Form.SubForm
             if (!_paramsItemMap.ContainsKey(channelType)) _paramsItemMap[channelType] = new Dictionary<string, CheckBox>();
             Dictionary<string, CheckBox> stackPanel=null;
             stackPanel=_unionOpr.CreateNodes(paramstr, channelType,type);
+            bool wasEditing = _editing;
+            _editing = true;
             foreach (var ctrl in stackPanel)
             {
                 if(!_paramsItemMap[channelType].ContainsKey(ctrl.Key))
@@ -70,12 +73,14 @@ namespace WpfApp.Form.SubForm
                 else
                 {
                     // Assigning IsChecked to an existing box raises its Checked or Unchecked
-                    // handler. With _editing false, cbxParams_Checked runs and rewrites the
-                    // selected group's link fields.
+                    // handler. With _editing set, cbxParams_Checked returns at once, and the
+                    // select-all box is set after the loop.
                     _paramsItemMap[channelType][ctrl.Key].IsChecked = ctrl.Value.IsChecked;
                     _paramsItemMap[channelType][ctrl.Key].Tag = ctrl.Value.Tag;
                 }
             }
+            cbxSelectAllFunc.IsChecked = _paramsItemMap.Select((d) => d.Value.Where((d2)=>d2.Value.IsChecked!=true).Count()).Sum() == 0;
+            _editing = wasEditing;
         }
 
         /// <summary>
@@ -236,6 +241,7 @@ namespace WpfApp.Form.SubForm
         {
             if (CSysMess.ProjectDt == null
                 || CSysMess.GroupDt == null) return;
+            _groupDtBackup = CSysMess.GroupDt.Copy();
             tvGroup.Items.Clear();
             lstDevice.Items.Clear();
             gridInParams.Children.Clear();
@@ -356,8 +362,9 @@ namespace WpfApp.Form.SubForm
 
         /// <summary>
         /// A union needs at least two devices, counting those already in the selected group. All
-        /// selected devices must share one proid, otherwise nothing happens. The first selected
-        /// device becomes the main device of a new group.
+        /// selected devices, and the members of the selected group, must share one proid,
+        /// otherwise nothing happens. The first selected device becomes the main device of a new
+        /// group.
         /// </summary>
         private void btnUnion_Click(object sender, RoutedEventArgs e)
         {
@@ -375,6 +382,8 @@ namespace WpfApp.Form.SubForm
                 return;
             }
             uint curProid=0;
+            if (grpItem != null && grpItem.Tag != null && grpItem.Items.Count > 0)
+                curProid = DataOpr.ToUint32(((grpItem.Items[0] as TreeViewItem).Tag as System.Data.DataRow)["proid"], 0);
             string devGuids = "";
             List<string> sgDevList = new List<string>();
             for (int i = 0; i < lstDevice.SelectedItems.Count; i++)
@@ -408,6 +417,8 @@ namespace WpfApp.Form.SubForm
             else
             {
                 sgDevList.ForEach((d)=>CreateDeviceNode(grpItem, d, false));
+                System.Data.DataRow drGrp = grpItem.Tag as System.Data.DataRow;
+                drGrp["devProids"] = DataOpr.ToString(drGrp["devProids"], "{0}", "") + "," + devGuids;
             }
             // Clears the selection so hidden entries are not carried into the next union.
             lstDevice.SelectedItem = null;
@@ -435,6 +446,8 @@ namespace WpfApp.Form.SubForm
                             _deviceItemMap[guid].Visibility = Visibility.Visible;
                             grpItem.Items.Remove(tviCur);
                             _deviceTreeItemMap.Remove(guid);
+                            System.Data.DataRow drGrp = grpItem.Tag as System.Data.DataRow;
+                            drGrp["devProids"] = string.Join(",", DataOpr.ToString(drGrp["devProids"], "{0}", "").Split(',').Where((d) => d != guid).ToArray());
                             for (int i = 0; i < comMainDevice.Items.Count; i++)
                             {
                                 ComboBoxItem cbi = comMainDevice.Items[i] as ComboBoxItem;
@@ -524,6 +537,7 @@ namespace WpfApp.Form.SubForm
 
         private void btnCancel_Click(object sender, RoutedEventArgs e)
         {
+            if (_groupDtBackup != null) CSysMess.GroupDt = _groupDtBackup;
             DialogResult = false;
             Close();
         }
