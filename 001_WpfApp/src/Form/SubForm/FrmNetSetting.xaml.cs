@@ -88,6 +88,8 @@ namespace WpfApp.Form.SubForm
                 {
                     if (!this.InputValidate())
                     {
+                        DanteOpr.DanteCallbackEvnet -= DanteOpr_SetDanteCallbackEvnet;
+                        DanteOpr.StopListener();
                         AppCommon.ShowTips("M0079");
                         return;
                     }
@@ -195,6 +197,7 @@ namespace WpfApp.Form.SubForm
                             }
                             break;
                         case NetDev.NetWorkType.TCPServer:
+                        default:
                             if (TcpSend.ConnectTCP(netDev.IP, System.Convert.ToInt32(netDev.PortNo)))
                             {
                                 FrameBuild.Broadcast(dr["guid"].ToString(), false);
@@ -205,15 +208,6 @@ namespace WpfApp.Form.SubForm
                                 AppCommon.ShowTips("M0080");
                             }
                             break;
-                    }
-                    if (TcpSend.ConnectTCP(netDev.IP, System.Convert.ToInt32(netDev.PortNo)))
-                    {
-                        FrameBuild.Broadcast(dr["guid"].ToString(), false);
-                    }
-                    else
-                    {
-                        Console.WriteLine("Can't not connection IP {0} with TCP;", netDev.IP);
-                        AppCommon.ShowTips("M0080");
                     }
                     // Closing only on success keeps the dialog open for another attempt after a
                     // failure.
