@@ -59,6 +59,7 @@ namespace WpfApp.Form.SubForm
         private void btnOK_Click(object sender, RoutedEventArgs e)
         {
             MyListBoxItem item = lstChannel.SelectedItem as MyListBoxItem;
+            if (item == null) return;
             // Tag holds a boxed uint, so the unboxing cast must stay uint.
             uint id = (uint)item.Tag;
             SelectedID = id;
