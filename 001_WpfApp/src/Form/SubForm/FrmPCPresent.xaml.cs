@@ -115,7 +115,7 @@ namespace WpfApp.Form.SubForm
             item.Index = "0";
             lstBox.Items.Add(item);
 
-            for (int i = 1; i < m.PresetFlag.Length - 1; i++)
+            for (int i = 1; i < m.PresetFlag.Length; i++)
             {
                 ColorItem item1 = new ColorItem();
                 item1.Index = i.ToString();
