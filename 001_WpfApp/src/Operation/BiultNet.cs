@@ -514,42 +514,44 @@ namespace WpfApp.Operation
             {//检测是否添加过
                 Console.WriteLine("");
                 Console.WriteLine("Broadcase IP:" + netDev.IP);
-                if (CSysMess.ProjectDt == null)
-                {
-                    DevHelper.InlitTable();
-                }
-
-                DataRow[] dr1 = CSysMess.ProjectDt.Select("ip='" + netDev.IP + "'");
-
                 DataRow dr = null;
-
-                // If several rows share the MAC, the last one wins.
-                var srs = CSysMess.ProjectDt.Select("ip is not null");
-                foreach (var sr in srs)
+                this._win.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
                 {
-                    if (sr["NetDev"] is NetDev && (sr["NetDev"] as NetDev).MAC.Equals(netDev.MAC))
+                    if (CSysMess.ProjectDt == null)
                     {
-                        dr = sr;
+                        DevHelper.InlitTable();
+                    }
+
+                    DataRow[] dr1 = CSysMess.ProjectDt.Select("ip='" + netDev.IP + "'");
+
+                    // If several rows share the MAC, the last one wins.
+                    var srs = CSysMess.ProjectDt.Select("ip is not null");
+                    foreach (var sr in srs)
+                    {
+                        if (sr["NetDev"] is NetDev && (sr["NetDev"] as NetDev).MAC.Equals(netDev.MAC))
+                        {
+                            dr = sr;
+                            dr["NetDev"] = netDev;
+                            dr["ip"] = netDev.IP;
+                        }
+                    }
+
+                    if ((CSysMess.ProjectDt.Rows.Count == 0 || dr1.Length == 0) && dr == null)//不存在记录，创建一条新纪录
+                    {
+                        dr = CSysMess.ProjectDt.NewRow();
+                        dr["guid"] = CCommon.BuiltNewKey();
+                        dr["ip"] = netDev.IP;
+                        dr["NetDev"] = netDev;
+                        dr["PortType"] = CSysMess.SystemSet.PortType;
+                        CSysMess.ProjectDt.Rows.Add(dr);
+                    }
+                    else if (dr == null)//已存在记录
+                    {
+                        dr = dr1[0];
                         dr["NetDev"] = netDev;
                         dr["ip"] = netDev.IP;
                     }
-                }
-
-                if ((CSysMess.ProjectDt.Rows.Count == 0 || dr1.Length == 0) && dr == null)//不存在记录，创建一条新纪录
-                {
-                    dr = CSysMess.ProjectDt.NewRow();
-                    dr["guid"] = CCommon.BuiltNewKey();
-                    dr["ip"] = netDev.IP;
-                    dr["NetDev"] = netDev;
-                    dr["PortType"] = CSysMess.SystemSet.PortType;
-                    CSysMess.ProjectDt.Rows.Add(dr);
-                }
-                else if (dr == null)//已存在记录
-                {
-                    dr = dr1[0];
-                    dr["NetDev"] = netDev;
-                    dr["ip"] = netDev.IP;
-                }
+                }));
                 _isFind = false;
                 // Only links other than Dante and UDP are shown in the window at once.
                 if (netDev.workType != NetDev.NetWorkType.Dante && netDev.workType != NetDev.NetWorkType.UDP)
