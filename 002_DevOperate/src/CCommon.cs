@@ -138,7 +138,7 @@ namespace DevOperate
             string mID = "";
             int iBaseId = 1;
             if (dt == null)
-                return headEx + iBaseId.ToString("0".PadLeft(len));
+                return headEx + iBaseId.ToString("0".PadLeft(len, '0'));
 
             iBaseId = 0;
             for (int i = 0; i < dt.Rows.Count; i++)
@@ -148,7 +148,7 @@ namespace DevOperate
                     iBaseId = tem;
             }
             iBaseId++;
-            mID = headEx + iBaseId.ToString("0".PadLeft(len));
+            mID = headEx + iBaseId.ToString("0".PadLeft(len, '0'));
             return mID;
         }
 
