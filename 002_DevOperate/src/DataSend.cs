@@ -29,7 +29,7 @@ namespace DevOperate
 
         /// <summary>
         /// The thread is created once here. SendThreadStart only creates a new Thread when this one
-        /// has been aborted, because a finished Thread cannot be started again.
+        /// has been aborted or has stopped, because a finished Thread cannot be started again.
         /// </summary>
         public static Thread SendThd = new Thread(Send);
         /// <summary>
@@ -591,10 +591,10 @@ namespace DevOperate
         {
             try
             {
-                // A Thread that has already run cannot be restarted. Only an aborted thread is
-                // replaced. Calling this while the thread is running or has stopped normally
+                // A Thread that has already run cannot be restarted. An aborted or stopped thread is
+                // replaced. Calling this while the thread is running
                 // throws, and the exception is logged and rethrown.
-                if (SendThd.ThreadState == System.Threading.ThreadState.Aborted)
+                if ((SendThd.ThreadState & (System.Threading.ThreadState.Aborted | System.Threading.ThreadState.Stopped)) != 0)
                 {
                     SendThd = new Thread(Send);
                 }
@@ -629,7 +629,7 @@ namespace DevOperate
 
             if (dr.Length == 0) return;
             DevMess mess = dr[0]["mess"] as DevMess;
-            if (mess.Online)
+            if (mess != null && mess.Online)
             {
                 mess.Online = false;
                 if (DevOffLine != null)
