@@ -1664,7 +1664,7 @@ namespace DevOperate
                 }
                 else
                 {
-                    channelNames.Chanel_Name_Set.Name = ("IN " + ((char)(idx + 49))).PadRight(8, '\0').ToCharArray();
+                    channelNames.Chanel_Name_Set.Name = ("OUT " + ((char)(idx + 49))).PadRight(8, '\0').ToCharArray();
                     if (itfc == DevInterface.DIF440)
                     {
                         outputNames.Add(String.Format("Out{0}", outputnum), "Out " + (outputnum + 1));
