@@ -228,9 +228,11 @@ namespace DevOperate
 			// and is 0 for greys; S and V are in 0..1.
 			m_h = BaseColor.GetHue() ; 
 			
-			m_v = BaseColor.GetBrightness() ; 
+			int max = Math.Max(BaseColor.R, Math.Max(BaseColor.G, BaseColor.B)) ;
+			int min = Math.Min(BaseColor.R, Math.Min(BaseColor.G, BaseColor.B)) ;
+			m_v = max / 255f ;
 			
-			m_s = BaseColor.GetSaturation() ;
+			m_s = max == 0 ? 0f : (max - min) / (float)max ;
 		} 
  
 		//<summary> 
