@@ -89,7 +89,9 @@ namespace DevOperate
                     // Keys are copied first so the loop is not enumerating SocketList while
                     // entries are added or removed. An IP removed meanwhile is skipped by the
                     // ContainsKey check.
-                    Queue<string> sockets = new Queue<string>(SocketList.Keys);
+                    Queue<string> sockets;
+                    lock (SocketList)
+                        sockets = new Queue<string>(SocketList.Keys);
                     while (sockets.Count > 0)
                     {
                         string ip = sockets.Dequeue();
@@ -231,6 +233,7 @@ namespace DevOperate
 
                                 //开始发送
                                 string t = DateTime.Now.ToString("HH:mm:ss fff");
+                                sendDone.Reset();
                                 soc.BeginSend(write, 0, write.Length, SocketFlags.None, new AsyncCallback(SendCallback), soc);
                                 sendDone.WaitOne();
 
@@ -301,6 +304,7 @@ namespace DevOperate
                                             Array.Clear(SocketList[ip].Buffer, 0, 4096);
                                             _resucc = false;
                                             t = DateTime.Now.ToString("HH:mm:ss fff");
+                                            sendDone.Reset();
                                             soc.BeginSend(write, 0, write.Length, SocketFlags.None, new AsyncCallback(SendCallback), soc);
                                             sendDone.WaitOne();
                                             DateTime step3 = DateTime.Now;
@@ -559,16 +563,19 @@ namespace DevOperate
 
         private static void SendCallback(IAsyncResult ar)
         {
-            // sendDone is set only after EndSend succeeds.
+            // sendDone is set once EndSend has returned or failed.
             try
             {
                 Socket client = (Socket)ar.AsyncState;
                 int bytesSent = client.EndSend(ar);
-                sendDone.Set();
             }
             catch (Exception err)
             {
                 AppHelper.LogHelper.WriteLog(CSysMess.DBConnecting, err);
+            }
+            finally
+            {
+                sendDone.Set();
             }
         }
 
@@ -735,7 +742,8 @@ namespace DevOperate
                 netSocket.Connecting = true;
 
                 // The entry is registered before connecting so ConnectCallback can find it by IP.
-                SocketList.Add(ipAddress, netSocket);
+                lock (SocketList)
+                    SocketList.Add(ipAddress, netSocket);
 
                 DateTime dateTemp = DateTime.Now;
                 try
@@ -793,6 +801,7 @@ namespace DevOperate
             {
                 netSocket.SockErrorStr = err.ToString();
                 AppHelper.LogHelper.WriteLog(CSysMess.DBConnecting, err);
+                mSocket.Close();
                 return false;
             }
             while (dateTemp.AddMilliseconds(100) > DateTime.Now)
@@ -812,6 +821,7 @@ namespace DevOperate
             {
                 if (isTesting)
                     Console.WriteLine("Time:{1}   Connecting {0}  Fail!", netSocket.RemoteHost, DateTime.Now.ToString("HH:mm:ss fff"));
+                mSocket.Close();
                 return false;
             }
         }
@@ -993,14 +1003,17 @@ namespace DevOperate
             }
             // The worker is suspended while the queue is cleared and the entry removed, so it does
             // not pick the entry up halfway.
-            SendThd.Suspend();
-            string guid = "";
-            DataRow[] drs = CSysMess.ProjectDt.Select("ip='" + key + "'");
-            if (drs.Length != 0)
-                guid = drs[0]["guid"].ToString();
-            if (DevFrameList.ContainsKey(guid))
-                DevFrameList[guid].Clear();
-            SocketList.Remove(key);
+            lock (SocketList)
+            {
+                SendThd.Suspend();
+                string guid = "";
+                DataRow[] drs = CSysMess.ProjectDt.Select("ip='" + key + "'");
+                if (drs.Length != 0)
+                    guid = drs[0]["guid"].ToString();
+                if (DevFrameList.ContainsKey(guid))
+                    DevFrameList[guid].Clear();
+                SocketList.Remove(key);
+            }
 
             SendThd.Resume();
         }
