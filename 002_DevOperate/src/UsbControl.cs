@@ -478,7 +478,7 @@ namespace DevOperate
         public static void SendThreadStart()
         {
             //启动数据发送线程
-            if (SendThd.ThreadState != System.Threading.ThreadState.Running)
+            if (!SendThd.IsAlive)
             {
                 SendThd.DisableComObjectEagerCleanup();
                 SendThd = new Thread(Send);
@@ -517,7 +517,7 @@ namespace DevOperate
 
             if (dr.Length == 0) return;
             DevMess mess = dr[0]["mess"] as DevMess;
-            mess.Online = false;
+            if (mess != null) mess.Online = false;
             if (DevOffLine != null)
             {
                 DevOffLine(key);
