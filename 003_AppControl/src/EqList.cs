@@ -178,6 +178,7 @@ namespace AppControl
                 // unchanged.
                 if (value < 0 || value >= this._items.Count) return;
                 this._selectedIndex = value;
+                for (int i = 0; i < this._items.Count; i++) this._items[i].IsSelect = i == value;
                 this._selectedItem = this._items[this._selectedIndex];
                 this._selectedName = this._items[this._selectedIndex].Name;
 
@@ -202,6 +203,7 @@ namespace AppControl
                         _selectedName = value;
                         _selectedIndex = i;
                         _selectedItem = this._items[i];
+                        this.SelectedIndex = i;
                         break;
                     }
                 }                
