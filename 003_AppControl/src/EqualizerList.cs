@@ -928,7 +928,7 @@ namespace AppControl
                     _showNum = value;
                 }
                 if (EqItems.Count == 0) return;
-                for (int i = 0; i < _peqCount; i++)
+                for (int i = 0; i < EqItems.Count; i++)
                 {
                     EqItem item = EqItems[i];
                     if (item.EqIndex >= _showNum)
@@ -1324,6 +1324,7 @@ namespace AppControl
             // Clearing and rebuilding the items resets every band to 0 dB, Q 1 and even spacing.
             // Any resize or table-margin change therefore discards the current band settings.
             EqItems.Clear();
+            _currEqItem = null;
             for (int i = 0; i < peqCount; i++)
             {
                 float x = TableLeft + (float)(Math.Log10(20) - 1) * OffsetX + perWidth * (i + 1) - _eqItemSize.Width / 2f;
@@ -1650,11 +1651,12 @@ namespace AppControl
                     if (_peqList[key] == null) continue;
                     mainlistPall[0] = _peqList[key][0];
                     _HLpCount = 0;
-                    // When any high/low list exists, the entry under the same key is used; a null
-                    // entry there would reach the native call.
-                    if (_hLpList.Count > 0)
+                    // When a high/low list exists under the same key, it is used; otherwise the
+                    // curve is computed without high/low filters.
+                    Hlp[] otherHlps;
+                    if (_hLpList.TryGetValue(key, out otherHlps) && otherHlps != null)
                     {
-                        _hLps = _hLpList[key];
+                        _hLps = otherHlps;
                         _HLpCount = 2;
                     }
                     FilterY(_peqList[key], _showNum, _hLps, _HLpCount, ref _yOutList[0], _pixl, _minHz, _maxHz);
@@ -1967,7 +1969,7 @@ namespace AppControl
                     {
                         // Only a press on the high/low point of the same kind as the selected one
                         // counts as a direct drag.
-                        if (_selectedHlpItem.HorL != item.HorL)
+                        if (SelectedHlpItem.HorL != item.HorL)
                             continue;
                         isFirstHlp = true;
                         this._isBtnDown = true;
