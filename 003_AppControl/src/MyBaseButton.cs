@@ -368,6 +368,7 @@ namespace AppControl
 						break;
 				}
 				g.DrawImage(img, rec, 0, 0, img.Width, img.Height, GraphicsUnit.Pixel);
+				img.Dispose();
 			}
 			// 绘制文字
 			TextRenderer.DrawText(g, Text, Font, textRect, ForeColor, GetTextFormatFlags(TextAlign, (RightToLeft == RightToLeft.Yes)));
