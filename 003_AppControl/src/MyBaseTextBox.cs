@@ -98,8 +98,11 @@ namespace AppControl
                     {
                         flags |= TextFormatFlags.Right | TextFormatFlags.RightToLeft;
                     }
-                    TextRenderer.
-                        DrawText(g, this._waterText, new Font("宋体", 8.5f), this.ClientRectangle, this._waterColor, flags);
+                    using (Font waterFont = new Font("宋体", 8.5f))
+                    {
+                        TextRenderer.
+                            DrawText(g, this._waterText, waterFont, this.ClientRectangle, this._waterColor, flags);
+                    }
                 }
             }
         }
