@@ -808,6 +808,7 @@ namespace AppControl
 
             BtnList["Rate"].Rectangle = new RectangleF((Width - _tableLeft - pWidth) - _btnWidth / 2, _tableTop - _btnWidth / 2, (float)_btnWidth, (float)_btnWidth);
 
+            drawCurve(BtnList["Thd"], _threshold, _ratio);
         }
 
         protected override void OnSizeChanged(EventArgs e)
@@ -967,7 +968,7 @@ namespace AppControl
                 // example, threshold -30 and top-edge output -4.5 give 51 / 25.5 = 2.
                 float rateValu = (_maxValue - _threshold) / (v2 - _threshold);
 
-                  _ratio = rateValu;
+                if (v2 > _threshold) _ratio = rateValu;
 
                 drawCurve(selectItem, _threshold, _ratio);
                 p = e.Location;
