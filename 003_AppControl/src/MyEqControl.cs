@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
+using System.Globalization;
 using System.Windows.Forms;
 
 namespace AppControl
@@ -675,8 +676,8 @@ namespace AppControl
             float qvalue = txt_Q.Value;
             // This skips the update when txt_Q already holds the selected value, such as after
             // QValue has synced the combo.
-            if (float.Parse(cob_SlvQ.Text) == qvalue) return;
-            txt_Q.Value = float.Parse(cob_SlvQ.Text);
+            if (float.Parse(cob_SlvQ.Text, CultureInfo.InvariantCulture) == qvalue) return;
+            txt_Q.Value = float.Parse(cob_SlvQ.Text, CultureInfo.InvariantCulture);
             _changeValue = ValueType.Q;
             if (EqValueChanged != null)
             {
