@@ -782,11 +782,11 @@ namespace AppControl
                 _allVisible = value;
                 if (EqItems == null || EqItems.Count == 0)
                     return;
-                // Walks every channel, not just the current one. Each collection must hold at
-                // least ShowNum items.
+                // Walks every channel, not just the current one. Each collection is walked up to
+                // ShowNum items or its own count, whichever is smaller.
                 foreach (var item in _eqItems)
                 {
-                    for (int i = 0; i < _showNum; i++)
+                    for (int i = 0; i < _showNum && i < item.Value.Count; i++)
                     {
                         item.Value[i].Visible = _allVisible;
                     }
@@ -1209,9 +1209,9 @@ namespace AppControl
                 }
                 if (EqItems.Count == 0)
                     return;
-                // Assumes the collection holds at least PeqCount items. An item stays visible only
+                // Walks at most PeqCount items of the collection. An item stays visible only
                 // while its index is below ShowNum.
-                for (int i = 0; i < _peqCount; i++)
+                for (int i = 0; i < _peqCount && i < EqItems.Count; i++)
                 {
                     EqItem item = EqItems[i];
                     if (item.EqIndex >= _showNum)
