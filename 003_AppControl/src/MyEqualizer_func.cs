@@ -122,11 +122,10 @@ namespace AppControl
                 // decimals cannot break the parse.
                 _peqList[CurChannel][CurrEqItem.EqIndex].Q = float.Parse(F_y.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture), System.Globalization.CultureInfo.InvariantCulture);
                 this.Invalidate(false);
-                // ModList is set only when someone handles PeqMoved. Without a handler, the cached
-                // curve may stay stale.
+                // ModList is set whether or not someone handles PeqMoved.
+                ModList[CurChannel] = true;
                 if (PeqMoved == null)
                     return;
-                ModList[CurChannel] = true;
                 PeqMoved(CurrEqItem.EqIndex, e);
             }
         }
@@ -754,6 +753,12 @@ namespace AppControl
                 _eqItems[chan][eqIndex].Type = type;
                 _eqItems[chan][eqIndex].Q = Qvalue;
                 _eqItems[chan][eqIndex].Bypass = bypass;
+                RectangleF rect = _eqItems[chan][eqIndex].Rectangle;
+                float y3 = Math.Abs(_maxTickGain - _minTickGain);
+                float y4 = Math.Abs(_maxTickGain - gain);
+                rect.Y = _tableTop + TableHeight * (y4 / y3) - this._eqItemSize.Height / 2f - 0.5F;
+                rect.X = TableLeft + ((float)Math.Log10(fc) - 1) * OffsetX - _eqItemSize.Width / 2f;
+                _eqItems[chan][eqIndex].Rectangle = rect;
             }
             this.Invalidate(false);
         }
