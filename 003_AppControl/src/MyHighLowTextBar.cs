@@ -1097,7 +1097,9 @@ namespace AppControl
                 // The part of the background image under the track bar is copied into the bar, so
                 // the bar's background lines up with the control's.
                 Bitmap trbitm = ImageUtil.GetPart(srcIm, 0, 0, tBar.Width, tBar.Height, tBar.Location.X, tBar.Location.Y);
+                Image oldIm = tBar.BackgroundImage;
                 tBar.BackgroundImage = trbitm;
+                if (oldIm != null && oldIm != trbitm && oldIm != srcIm) oldIm.Dispose();
             }
             else {
                 tBar.BackgroundImage = null;
