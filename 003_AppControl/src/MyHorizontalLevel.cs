@@ -240,7 +240,7 @@ namespace AppControl
         /// <summary>
         /// 属性：水平方向区域数目
         /// </summary>
-        [DefaultValue(10), Description("指示控件显示多少个格子"), Category("附加属性")]
+        [DefaultValue(12), Description("指示控件显示多少个格子"), Category("附加属性")]
         public int StepCount
         {
             get { return _stepCount; }
