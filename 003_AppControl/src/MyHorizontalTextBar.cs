@@ -34,7 +34,7 @@ namespace AppControl
         private Color _textColor = Color.DimGray;
 
         /// <summary>
-        /// These defaults are not pushed to the child controls at construction. upDowTxt keeps the
+        /// The range defaults are pushed to tBar at construction but not to upDowTxt. upDowTxt keeps the
         /// designer's range of -60 to 0 and its Value of 0 until the matching properties are set.
         /// </summary>
         private float _value = -40.0F;			//默认值
@@ -106,6 +106,8 @@ namespace AppControl
             // The bar takes this control's back color, replacing the Transparent set in
             // InitializeComponent.
             tBar.BackColor = this.BackColor;
+            tBar.Minimum = Convert.ToInt32(_minValue*100);
+            tBar.Maximum = Convert.ToInt32(_maxValue*100);
             SetControlSize();
          }
         #region 属性方法
@@ -243,11 +245,11 @@ namespace AppControl
         [Category("附加属性")] 
         public float Value
         {
-            // Stores the value and pushes it to both child controls. Nothing here checks it
-            // against MinValue or MaxValue.
+            // Stores the value, clamped to MinValue and MaxValue, and pushes it to both child
+            // controls.
             set
             {
-                _value=value;	
+                _value=Math.Max(_minValue, Math.Min(_maxValue, value));	
                 upDowTxt.Value=_value;
                 // tBar holds hundredths, so a Value of -40 gives a position of -4000.
                 tBar.Value =Convert.ToInt32(_value*100);
@@ -623,7 +625,9 @@ namespace AppControl
             {
                 Image image = this.BackgroundImage;
                 Bitmap subbitmap = ImageUtil.GetPart(image, 0, 0, tBar.Width, tBar.Height, tBar.Location.X, tBar.Location.Y);
+                Image oldImage = tBar.BackgroundImage;
                 tBar.BackgroundImage = subbitmap;
+                if (oldImage != null) oldImage.Dispose();
             }
             else
             {
