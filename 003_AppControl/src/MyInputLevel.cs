@@ -60,7 +60,7 @@ namespace AppControl
         /// <summary>
         /// 指示控件显示多少个格子
         /// </summary>
-        [DefaultValue(10), Description("指示控件显示多少个格子"), Category("附加属性")]
+        [DefaultValue(12), Description("指示控件显示多少个格子"), Category("附加属性")]
         public int StepCount
         {
             get { return _stepCount; }
