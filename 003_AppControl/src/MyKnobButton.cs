@@ -77,7 +77,7 @@ namespace AppControl
             get { return _maxValue; }
             set
             {
-                if (_maxValue < _minValue) return;
+                if (value < _minValue) return;
                 _maxValue = value;
                 // Pulls the current value back inside the new range; this does not raise
                 // ValueChanged.
@@ -99,7 +99,7 @@ namespace AppControl
             get { return _minValue; }
             set
             {
-                if (_minValue > _maxValue) return;
+                if (value > _maxValue) return;
                 _minValue = value;
                 // As in MaxValue, keeps the value in range without raising ValueChanged.
                 if (_value < _minValue)
@@ -259,11 +259,11 @@ namespace AppControl
             Graphics g = e.Graphics;
             g.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias; //确定指定 Graphics 对象的呈现质量。AntiAlias指定消除锯齿的呈现
 
-            // With MinValue ≤ 0 ≤ MaxValue this equals MaxValue − MinValue, and getValueFromDegree
+            // The span is MaxValue − MinValue, and getValueFromDegree
             // uses the same span, so drawing and dragging agree. The thumb sits at 9 o'clock and
             // is rotated clockwise: -45 puts MinValue at lower left, +225 puts MaxValue at lower
             // right. With a range of 0..20 and value 10: 270*10/20 - 45 = 90, straight up.
-            float range = Math.Abs(_maxValue) + Math.Abs(_minValue);
+            float range = _maxValue - _minValue;
             //计算线对应的角度, +180 -45
             float radioAngle = 270 * (_value - _minValue) / range - 45;
 
@@ -516,7 +516,7 @@ namespace AppControl
             {
                 degree += 135;
             }
-            value = (float)(degree * (Math.Abs(MaxValue) + Math.Abs(MinValue))) / 270;//减去最小边界
+            value = (float)(degree * (MaxValue - MinValue)) / 270;//减去最小边界
             value += MinValue; //杠杆旋钮的范围
             if (value > MaxValue) value = MaxValue;
             if (value < MinValue) value = MinValue;
