@@ -118,7 +118,7 @@ namespace AppControl
         /// <summary>
         /// 几等分
         /// </summary>
-        [DefaultValue(10)]
+        [DefaultValue(12)]
         [Description("指示控件显示多少个格子")]
         [Category("附加属性")]
         public int StepCount
@@ -261,9 +261,12 @@ namespace AppControl
             }
 
             // Grid lines go last so they split the bar into cells; StepCount - 1 lines.
-            for (int i = 1; i < this._stepCount; i++)
+            using (Pen gridPen = new Pen(Color.Black, 1.5f))
             {
-                g.DrawLine(new Pen(Color.Black, 1.5f), 0, i * step, this.Width, i * step);
+                for (int i = 1; i < this._stepCount; i++)
+                {
+                    g.DrawLine(gridPen, 0, i * step, this.Width, i * step);
+                }
             }
         }
 
