@@ -237,11 +237,12 @@ namespace AppControl
                         contextMenuStrip.Closed -= new ToolStripDropDownClosedEventHandler(contextMenuStrip_Closed);
                         contextMenuStrip.Closed += new ToolStripDropDownClosedEventHandler(contextMenuStrip_Closed);
 
-                        // A menu that would come within 20 px of the primary screen's right edge
+                        // A menu that would come within 20 px of its screen's right edge
                         // is pulled left to leave 50 px.
-                        if (pt1.X + contextMenuStrip.Width > Screen.PrimaryScreen.WorkingArea.Width - 20)
+                        Rectangle workArea = Screen.FromPoint(pt1).WorkingArea;
+                        if (pt1.X + contextMenuStrip.Width > workArea.Right - 20)
                         {
-                            pt1.X = Screen.PrimaryScreen.WorkingArea.Width - contextMenuStrip.Width - 50;
+                            pt1.X = workArea.Right - contextMenuStrip.Width - 50;
                         }
 
                         if (tabRect.Contains(pt))
