@@ -877,7 +877,7 @@ namespace AppControl
                     }
                     else
                     {
-                        tBar.Height = tBarHeight + (tBarTop - btn_Mute.Bottom) + offsety;
+                        tBar.Height = tBarHeight + (tBarTop - btn_Mute.Top) + offsety;
                         pTick.Height = tBarHeight + (tBarTop - btn_Mute.Top) + offsety;
                         level.Height = levelHeight + (tBarTop - btn_Mute.Top) + offsety;
                         tBar.Top = tBarTop - (tBarTop - btn_Mute.Top) - offsety;
@@ -1119,6 +1119,11 @@ namespace AppControl
             // to the base.
             if (msg.Msg == 0x100 || msg.Msg == 0x104)//WM_KEYDOWN WM_SYSKEYDOWN
             {
+                // 只读时不通过键盘修改值
+                if (_readonly)
+                {
+                    return base.ProcessCmdKey(ref msg, keyData);
+                }
                 switch (keyData)
                 {
                     case Keys.Left:
