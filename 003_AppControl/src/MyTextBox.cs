@@ -447,9 +447,9 @@ namespace AppControl
 					// A pressed button is drawn 1 pixel down and right.
 					btnRect.X += 1; btnRect.Y += 1;
 				}
-				using (Image icon_down = AppResource.AssemblyHelper.GetImage(ControlMess.AppStyle + ".TextBox.down.png"))
+				if (_downButtonIcon != null)
 				{
-					g.DrawImage(icon_down, btnRect, 0, 0, icon_down.Width, icon_down.Height, GraphicsUnit.Pixel);
+					g.DrawImage(_downButtonIcon, btnRect, 0, 0, _downButtonIcon.Width, _downButtonIcon.Height, GraphicsUnit.Pixel);
 				}
 			}
 			#endregion
