@@ -202,8 +202,8 @@ namespace AppControl
             get { return BaseText.Text; }
             set
             {
-                float f = _value;
-                float.TryParse(value, out f);
+                float f;
+                if (!float.TryParse(value, out f)) f = _value;
                 _value = f;
                 if (_value == _minValue && _minValueText != "")
                 {
@@ -314,7 +314,7 @@ namespace AppControl
             get { return _minValue; }
             set
             {
-                if (_minValue > _maxValue)
+                if (value > _maxValue)
                 {
                     MessageBox.Show("最小值不能大于最大值！", "错误", MessageBoxButtons.OK,
                 MessageBoxIcon.Error);
@@ -929,6 +929,7 @@ namespace AppControl
             if (_showUpDown)
             {
                 float num = _value;
+                _cbtn = 0;
                 //如果显示不为空则判断是否包括矩形
                 if (_downSpinIcon != null)
                 {
@@ -979,7 +980,7 @@ namespace AppControl
                 }
                 //鼠标按下一直定时处理，处理200ms后变快
                 time = DateTime.Now;
-                tm.Enabled = true;
+                tm.Enabled = _cbtn != 0;
             }
             else
             {
