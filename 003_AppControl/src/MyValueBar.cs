@@ -322,7 +322,7 @@ namespace AppControl
             this.lbl_Value.Text = val + _unit;
             // _value takes the rounded number the label shows, which keeps the label, the bar and
             // the editor in step.
-            _value = float.Parse(val, new CultureInfo("zh-CN"));
+            _value = float.Parse(val, CultureInfo.CurrentCulture);
 
 
             Control c = this.Controls["Udtext"];
@@ -532,7 +532,7 @@ namespace AppControl
             string p = "0.".PadRight(_places + 2, '0');
             string val = (tBar.Value / 100.0f).ToString(p);
             this.lbl_Value.Text = val + _unit;
-            _value = float.Parse(val, new CultureInfo("zh-CN"));
+            _value = float.Parse(val, CultureInfo.CurrentCulture);
 
 
             Control c = this.Controls["Udtext"];
