@@ -79,7 +79,7 @@ namespace AppControl
         /// <summary>
         /// 属性：值的后缀单位
         /// </summary>
-        [DefaultValue(""), Description("单位"), Category("附加属性")]
+        [DefaultValue("dB"), Description("单位"), Category("附加属性")]
         public string Unit
         {
             get { return _unit; }
@@ -156,7 +156,7 @@ namespace AppControl
         /// <summary>
         /// 属性：指定小数位数
         /// </summary>
-        [DefaultValue(0), Description("指定显示的小数位"), Category("附加属性")]
+        [DefaultValue(2), Description("指定显示的小数位"), Category("附加属性")]
         public int Places
         {
             get { return _places; }
