@@ -67,13 +67,18 @@ namespace AppControl
             set
             {
                 _routeList = value;
+                _inlist.Clear();
+                foreach (ButtonItem item in this.btn_Inlist.Items)
+                {
+                    item.IsSelect = false;
+                }
                 foreach (string s in _routeList)
                 {
                     foreach (ButtonItem item in this.btn_Inlist.Items)
                     {
-                        // A route string selects the first button whose name it contains; the
-                        // break keeps one route from selecting more than one input.
-                        if (s.Contains(item.Name))
+                        // A route string selects the first button whose name, followed by "-", it
+                        // contains; the break keeps one route from selecting more than one input.
+                        if (s.Contains(item.Name + "-"))
                         {
                             item.IsSelect = true;
                             _inlist.Add(item.Text);
