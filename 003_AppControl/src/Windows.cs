@@ -360,6 +360,7 @@ namespace AppControl
 						// Height 120 and titleBottom 30, the rectangle is (10, 33, 182, 80).
 						textRec = new RectangleF(10, titleBottom+3, Width - 8 - 10, Height - titleBottom - 10);
 						g.DrawImage(img, textRec);
+						img.Dispose();
 					}
 				}
 
