@@ -427,6 +427,7 @@ namespace WpfApp.Form.SubForm
                                 else Console.WriteLine("Can't not connection IP {0} with UDP;", netDev.IP);
                                 break;
                             case NetDev.NetWorkType.TCPServer:
+                            default:
                                 if (TcpSend.ConnectTCP(netDev.IP, Convert.ToInt32(netDev.PortNo)))
                                 {
                                     FrameBuild.Broadcast(curRow["guid"].ToString());
@@ -434,13 +435,6 @@ namespace WpfApp.Form.SubForm
                                 else Console.WriteLine("Can't not connection IP {0} with TCP;", netDev.IP);
                                 break;
                         }
-                        // After the switch, a TCP connection is made to the new address whatever
-                        // the work type.
-                        if (TcpSend.ConnectTCP(netDev.IP, Convert.ToInt32(netDev.PortNo)))
-                        {
-                            FrameBuild.Broadcast(curRow["guid"].ToString());
-                        }
-                        else Console.WriteLine("Can't not connection IP {0} with TCP;", netDev.IP);
                         DialogResult = true;
                     }
                 }
