@@ -176,13 +176,16 @@ namespace WpfApp.Form.SubForm
             Dictionary<string, CheckBox> checkboxDict = null;
             //paramstr为传入_unionOpr.CreateNodes的第一个参数
             checkboxDict = _unionOpr.CreateNodes(paramstr, _channelType, type);
+            bool wasEditing = _editing;
+            _editing = true;
 
             // 添加选择项
             foreach (KeyValuePair<string, CheckBox> nodePair in checkboxDict)
             {
                 // Only the first call adds boxes and hooks their handlers. Later calls copy the
                 // checked state and tag onto the existing boxes, so the panel keeps one box per
-                // key. Setting IsChecked there raises cbxParams_Checked for each changed box.
+                // key. _editing is held meanwhile, so cbxParams_Checked does not rewrite the
+                // group tag from half-copied boxes.
                 if (!_paramsItemMap.ContainsKey(nodePair.Key))
                 {
                     _paramsItemMap[nodePair.Key] = nodePair.Value;
@@ -197,6 +200,8 @@ namespace WpfApp.Form.SubForm
                     _paramsItemMap[nodePair.Key].Tag = nodePair.Value.Tag;
                 }
             }
+            cbxSelectAllFunc.IsChecked = _paramsItemMap.Values.All((c) => c.IsChecked == true);
+            _editing = wasEditing;
         }
 
         // 选择节点，会保存状态
