@@ -756,6 +756,7 @@ namespace DevOperate
                 {
                     netSocket.SockErrorStr = err.ToString();
                     AppHelper.LogHelper.WriteLog(CSysMess.DBConnecting, err);
+                    mSocket.Close();
                     return false;
                 }
                 // Waits at most 100 ms, checking every 10 ms. A slower connect returns false and
@@ -777,6 +778,7 @@ namespace DevOperate
                 {
                     if (isTesting)
                         Console.WriteLine("Time:{1}   Connecting {0}  Fail!", ipAddress, DateTime.Now.ToString("HH:mm:ss fff"));
+                    mSocket.Close();
                     return false;
                 }
             }
