@@ -503,8 +503,8 @@ namespace AppControl
             {
                 _allVisible = value;
                 if (EqItems == null || EqItems.Count == 0) return;
-                // Assumes at least ShowNum items exist.
-                for (int i = 0; i < _showNum; i++)
+                // Walks ShowNum items or the item count, whichever is smaller.
+                for (int i = 0; i < _showNum && i < EqItems.Count; i++)
                 {
                     EqItems[i].Visible = _allVisible;
                 }

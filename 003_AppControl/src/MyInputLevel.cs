@@ -116,10 +116,12 @@ namespace AppControl
                 }
             }
             //画刻度线
-            for (int n = 1; n < _stepCount; n++)
+            using (Pen gridPen = new Pen(Color.Black, 1.5f))
             {
-                // A new Pen is created per line and never disposed.
-                g.DrawLine(new Pen(Color.Black, 1.5f), 0, n * p3, this.Width, n * p3);
+                for (int n = 1; n < _stepCount; n++)
+                {
+                    g.DrawLine(gridPen, 0, n * p3, this.Width, n * p3);
+                }
             }
         }
     }

@@ -159,8 +159,11 @@ namespace AppControl
                         flags |= TextFormatFlags.Right | TextFormatFlags.RightToLeft;
                     }
                     // Drawn in a fixed 8.5 pt font, not the control's Font.
-                    TextRenderer.
-                        DrawText(g, this._waterText, new Font("宋体", 8.5f), this.ClientRectangle, _waterColor, flags);
+                    using (Font waterFont = new Font("宋体", 8.5f))
+                    {
+                        TextRenderer.
+                            DrawText(g, this._waterText, waterFont, this.ClientRectangle, _waterColor, flags);
+                    }
                 }
             }
         }

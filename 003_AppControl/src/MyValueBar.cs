@@ -583,7 +583,7 @@ namespace AppControl
                         {
                             oldVal = _minValue;
                         }
-                        oldVal = float.Parse(oldVal.ToString(p), new CultureInfo("zh-CN"));
+                        oldVal = float.Parse(oldVal.ToString(p), CultureInfo.CurrentCulture);
 
                         Value = oldVal;
 
@@ -601,7 +601,7 @@ namespace AppControl
                         {
                             oldVal = _maxValue;
                         }
-                        oldVal = float.Parse(oldVal.ToString(p), new CultureInfo("zh-CN"));
+                        oldVal = float.Parse(oldVal.ToString(p), CultureInfo.CurrentCulture);
 
                         Value = oldVal;
 
@@ -619,7 +619,7 @@ namespace AppControl
                         {
                             oldVal = _minValue;
                         }
-                        oldVal = float.Parse(oldVal.ToString(p), new CultureInfo("zh-CN"));
+                        oldVal = float.Parse(oldVal.ToString(p), CultureInfo.CurrentCulture);
 
                         Value = oldVal;
 
@@ -635,7 +635,7 @@ namespace AppControl
                         {
                             oldVal = _maxValue;
                         }
-                        oldVal = float.Parse(oldVal.ToString(p), new CultureInfo("zh-CN"));
+                        oldVal = float.Parse(oldVal.ToString(p), CultureInfo.CurrentCulture);
 
                         Value = oldVal;
 
