@@ -34,6 +34,11 @@ namespace Tests.AppControl
                 Assert.False(MyEqualizer.ModList["EqT2"]);
                 eq.SetOtherEq("EqT2", 2, 0, 500f, 1.5f, 1f, 0);
                 Assert.True(MyEqualizer.ModList["EqT2"]);
+
+                // the next device has one more channel, whose points are not made yet
+                eq.VisibleList = new Dictionary<string, bool> { { "EqT1", true }, { "EqT2", true }, { "EqT3", true } };
+                eq.AllVisible = false;
+                Assert.DoesNotContain(eq.EqItems, i => i.Visible);
             }
         }
     }

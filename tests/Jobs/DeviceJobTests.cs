@@ -15,7 +15,7 @@ namespace Tests.Jobs
     /// <summary>
     /// A DA3024A (every standard module, AFC, auto-mixer, camera) played by the device stand-in on
     /// TCP, with the program's TCP send loop running (MainWindow.StartThread). The other loops
-    /// stay as they are: DataSend's cannot start twice in one process.
+    /// stay as they are.
     /// </summary>
     public sealed class Da3024A : IDisposable
     {

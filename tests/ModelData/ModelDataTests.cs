@@ -52,6 +52,7 @@ namespace Tests.ModelData
                          new object[] { mess.AutoMixOut != null, mess.FeedBackList.Count, mess.CameraChannelSet.Count });
             Assert.Equal("In A", mess.InputNames["In0"]);
             Assert.Equal("Out " + outs, mess.OutputNames["Out" + (outs - 1)]);
+            Assert.Equal(new[] { "IN A", "OUT 1" }, new[] { mess.ChannelNames["In0"].Chanel_Name_Set.NameText, mess.ChannelNames["Out0"].Chanel_Name_Set.NameText });
             Assert.Equal(new uint[] { 31, 63, 125, 250, 1000, 2000, 4000, 16000 }, mess.PeqList["Out0"].Select(p => p.Peq.Fc));
             // the DIF440 panels show a signal light per channel
             bool dif = (DevInterface)item["interface"] == DevInterface.DIF440;

@@ -241,6 +241,19 @@ namespace Tests.Transport
         }
 
         /// <summary>
+        /// The serial and USB loops mark a device offline by its guid; a found row that has no
+        /// DevMess yet is passed over, as TcpSend and UdpSend pass it.
+        /// </summary>
+        [Fact]
+        public void MarkingOfflinePassesOverARowWithoutDeviceData()
+        {
+            Rig.NewProject(CSysMess.Prototype.COM);
+            string key = Rig.AddNetRow("", CSysMess.Prototype.COM)["guid"].ToString();
+            DataSend.SetOnlineState(key);
+            UsbDataSend.SetOnlineState(key);
+        }
+
+        /// <summary>
         /// TcpSend takes no reply whose checksum is wrong: the request is tried three times and
         /// the device goes offline without any reply reaching DataReceive.
         /// </summary>
