@@ -9,8 +9,8 @@ using Xunit;
 namespace Tests.DevOperate
 {
     /// <summary>
-    /// Frames built by FrameBuild and replies parsed by DataReceive (frame format of
-    /// shared/notes/protocol.md §2, function codes of CFunIndex).
+    /// Frames built by FrameBuild and replies parsed by DataReceive (the frame format the README
+    /// describes, function codes of CFunIndex).
     /// </summary>
     [Collection("CSysMess")]
     public class ProtocolTests
