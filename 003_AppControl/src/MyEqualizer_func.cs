@@ -748,17 +748,8 @@ namespace AppControl
             // only.
             if (chan == CurChannel)
             {
-                _eqItems[chan][eqIndex].Gain = gain;
-                _eqItems[chan][eqIndex].Fc = Convert.ToUInt16(fc);
-                _eqItems[chan][eqIndex].Type = type;
-                _eqItems[chan][eqIndex].Q = Qvalue;
-                _eqItems[chan][eqIndex].Bypass = bypass;
-                RectangleF rect = _eqItems[chan][eqIndex].Rectangle;
-                float y3 = Math.Abs(_maxTickGain - _minTickGain);
-                float y4 = Math.Abs(_maxTickGain - gain);
-                rect.Y = _tableTop + TableHeight * (y4 / y3) - this._eqItemSize.Height / 2f - 0.5F;
-                rect.X = TableLeft + ((float)Math.Log10(fc) - 1) * OffsetX - _eqItemSize.Width / 2f;
-                _eqItems[chan][eqIndex].Rectangle = rect;
+                // SetEq sets the point's values and moves its rectangle to them.
+                SetEq(eqIndex, type, fc, gain, Qvalue, bypass);
             }
             this.Invalidate(false);
         }
