@@ -110,13 +110,16 @@ namespace WpfApp.Form.SubForm
 
         /// <summary>
         /// idx is the 0-based slot. Without isRename, the current device settings are captured;
-        /// with it, the stored model is written again under the new name. A file name already in
-        /// use is refused with a tip. Returns the file the slot now holds ("" when none).
+        /// with it, the stored model is written again under the new name. A file name that another
+        /// file already has is refused with a tip, and the slot keeps its old file, which is
+        /// deleted only once the new one is written. Returns the file the slot now holds ("" when
+        /// none).
         /// </summary>
         private string SavePresent(int idx, string text, bool isRename, string savePath)
         {
             DataRow curDevrow = CSysMess.CurDevRow;
             DevMess curDev = CSysMess.CurMess;
+            string oldPath = savePath;
 
             bool result = false;
             DevEqPreset model = new DevEqPreset();
@@ -131,7 +134,6 @@ namespace WpfApp.Form.SubForm
                     else
                     {
                         model = CCommon.ReadEqPreset(savePath);
-                        System.IO.File.Delete(savePath);
                     }
                 }
 
@@ -169,7 +171,6 @@ namespace WpfApp.Form.SubForm
             else
             {
                 model = CCommon.ReadEqPreset(savePath);
-                System.IO.File.Delete(savePath);
             }
             savePath = App.StartupPath + "\\EQPresets";
             if (!System.IO.Directory.Exists(savePath))
@@ -181,16 +182,18 @@ namespace WpfApp.Form.SubForm
             string name = "\\" + text + ".E" + Channel.Substring(0, Channel.Length-1) + model.Unit.Substring(4);
             savePath += name;
 
-            if (System.IO.File.Exists(savePath))
+            bool sameFile = string.Equals(savePath, oldPath, StringComparison.OrdinalIgnoreCase);
+            if (System.IO.File.Exists(savePath) && !sameFile)
             {
                 AppCommon.ShowTips("M0057");
-                savePath = "";
+                return oldPath;
             }
             else
             {
                 result = CCommon.SaveEqPreset(model, savePath);
                 if (result)
                 {
+                    if (!string.IsNullOrEmpty(oldPath) && !sameFile) System.IO.File.Delete(oldPath);
                     return savePath;
                 }
             }
@@ -338,7 +341,7 @@ namespace WpfApp.Form.SubForm
 
         /// <summary>
         /// Builds EqPresetCount empty slots, then fills them from files in EQPresets whose name
-        /// contains this channel's suffix and whose ProId and direction match. The file's Index
+        /// ends with this channel's suffix and whose ProId and direction match. The file's Index
         /// picks the slot, so it must be below EqPresetCount. A later file for the same slot
         /// overwrites the display. Any exception ends the filling silently, keeping the slots
         /// filled so far.
@@ -367,9 +370,9 @@ namespace WpfApp.Form.SubForm
                 string channel = ".E" + Channel.Substring(0, Channel.Length - 1) + row["unit"].ToString().Substring(4);
                 foreach (string pfile in files)
                 {
-                    // This is only a substring test on the path; ProId and direction are checked
-                    // from the file content below.
-                    if (!pfile.Contains(channel)) continue;
+                    // The name must end with this suffix, so unit 3 does not list unit 31's files;
+                    // ProId and direction are checked from the file content below.
+                    if (!pfile.EndsWith(channel)) continue;
                     DevEqPreset model = CCommon.ReadEqPreset(pfile);
                     if (model.ProId != curDev.DevInf.ProId) continue;
                     if (Channel.Contains("In")&&model.InOrOut ==2) continue;
