@@ -274,11 +274,10 @@ namespace WpfApp.Form.SubForm
         {
             if (base.Row != null)
             {
-                // IsSelected is inverted: a button shows selected when its generator is off (OnOff
-                // == 0).
-                this.btnPink.IsSelected = Mess.DevPinkNoise.PinkNoise.OnOff == 0;
-                this.btnWhite.IsSelected = Mess.DevWhiteNoise.WhiteNoise.OnOff == 0;
-                this.btnSine.IsSelected = Mess.DevSineWave.SineWave.OnOff == 0;
+                // A button shows selected while its generator is on (OnOff 1).
+                this.btnPink.IsSelected = Mess.DevPinkNoise.PinkNoise.OnOff == 1;
+                this.btnWhite.IsSelected = Mess.DevWhiteNoise.WhiteNoise.OnOff == 1;
+                this.btnSine.IsSelected = Mess.DevSineWave.SineWave.OnOff == 1;
                 // A mode other than 0, 1 or 2 leaves all three title brushes as they were.
                 switch (Mess.NoiseMux.InputMode.Mode)
                 {

@@ -89,10 +89,10 @@ namespace WpfApp.Form.SubForm
         private void ResetButton()
         {
             if (Row == null) return;
-            // A button shows as selected when OnOff is 0, not 1.
-            btnPink.IsSelected = Mess.DevPinkNoise.PinkNoise.OnOff == 0;
-            btnWhite.IsSelected = Mess.DevWhiteNoise.WhiteNoise.OnOff == 0;
-            btnSine.IsSelected = Mess.DevSineWave.SineWave.OnOff == 0;
+            // A button shows as selected while its generator is on (OnOff 1).
+            btnPink.IsSelected = Mess.DevPinkNoise.PinkNoise.OnOff == 1;
+            btnWhite.IsSelected = Mess.DevWhiteNoise.WhiteNoise.OnOff == 1;
+            btnSine.IsSelected = Mess.DevSineWave.SineWave.OnOff == 1;
         }
 
         private void btnSine_Click(object sender, RoutedEventArgs e)
