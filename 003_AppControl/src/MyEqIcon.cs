@@ -281,11 +281,11 @@ namespace AppControl
             get { return _peqCount; }
             set
             {
-                // Values above 31 are stored but the band list is left as it was, so PeqCount and
-                // PeqList length can differ.
+                // Values above 31 are refused, so PeqCount always matches the band list that the
+                // native filter is given with it.
                 if (_peqCount == value) return;
-                _peqCount = value;
                 if (value > 31) return;
+                _peqCount = value;
                 InitiPeq(_peqCount);
                 this.Invalidate(false);
             }

@@ -41,5 +41,20 @@ namespace Tests.AppControl
                 Assert.DoesNotContain(eq.EqItems, i => i.Visible);
             }
         }
+
+        /// <summary>
+        /// MyTextBar's EQ thumbnail, MyEqIcon, hands its band list to filter.dll with PeqCount as
+        /// its length.
+        /// </summary>
+        [Fact]
+        public void EqIconBandCountNeverExceedsItsBandList()
+        {
+            using (MyEqIcon icon = new MyEqIcon())
+            {
+                icon.PeqCount = 10;
+                icon.PeqCount = 40;
+                Assert.Equal(icon.PeqList.Length, icon.PeqCount);
+            }
+        }
     }
 }
