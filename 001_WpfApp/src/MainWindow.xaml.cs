@@ -266,9 +266,9 @@ namespace WpfApp
                         _deviceMap[key].SetState();
                     }
 
-                    // Any online-state change pauses VU polling. It resumes in ReadDevFinished
-                    // once the re-read completes.
-                    ReadVU = false;
+                    // An online-state change of the selected device pauses VU polling. It resumes
+                    // in ReadDevFinished once the re-read completes.
+                    if (SelectedItem != null && key == SelectedItem.Guid) ReadVU = false;
                     // Reading FrmProgress creates the progress form if none exists. The selected
                     // device is re-read only when it is the one that came online and no progress
                     // form is showing.
