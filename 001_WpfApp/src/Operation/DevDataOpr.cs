@@ -182,7 +182,11 @@ namespace WpfApp.Operation
                 {
                     if (timeSpan.TotalSeconds >= 5)
                     {
-                        //出现超时
+                        //出现超时：结束读取，丢弃未发送的帧
+                        tmTimeOut.Stop();
+                        _tempDic.Clear();
+                        _tempDicList.Clear();
+                        IsRead = false;
                         MainWindow.FrmProgress.Close();
                         FrmMessageBox.Show("超时", "", MessageBoxButtons.OK, MessageBoxIcon.None);
                     }
@@ -519,6 +523,14 @@ namespace WpfApp.Operation
                         presetCopy.SaveFlag = 2;
                         DataFrame preFrame = FrameBuild.BuildFrame(CSysMess.CurDevRow, presetCopy, CFunIndex.ExportPreset);
                         _tempDic.Enqueue(preFrame);
+                        //如果为启动预设名称，则加载
+                        if (_fac.BootPreset == _presentNo)
+                        {
+                            dm.BootPreset = _presentNo;
+                            ProPresetLoad presetLoad = new ProPresetLoad();
+                            presetLoad.LoadNo = dm.BootPreset;
+                            _tempDic.Enqueue(FrameBuild.BuildFrame(CSysMess.CurDevRow, presetLoad, CFunIndex.BootPreset));
+                        }
 
                         FrmProgress.Cancelable = false;
                         FrmProgress.Text = string.Format(AppCommon.GetText("Progress", "pgsImporting"), i);
@@ -906,7 +918,7 @@ namespace WpfApp.Operation
                 FrmProgress.Total = totalCmdCount - 1;
                 FrmProgress.Cancelable = false;
                 IsRead = true;
-                var linkQuearr = _tempDicList.First();
+                var linkQuearr = _tempDicList.First(d => d.Value.Count > 0);
                 FrameBuild.EnqueueDevFrame(linkQuearr.Key, linkQuearr.Value.Dequeue());
                 lastTime = DateTime.Now;
                 tmTimeOut.Start();
@@ -988,6 +1000,7 @@ namespace WpfApp.Operation
                     if (!con)
                     {
                         AppCommon.ShowTips("M0004");
+                        CSysMess.IsConnecting = false;
                         return;
                     }
                 }
@@ -996,6 +1009,7 @@ namespace WpfApp.Operation
                     if (!UsbDataSend.USBConect())
                     {
                         AppCommon.ShowTips("M0004");
+                        CSysMess.IsConnecting = false;
                         return;
                     }
                 }
@@ -1004,6 +1018,7 @@ namespace WpfApp.Operation
                     if (netDev != null && !UdpSend.ConnectUDP(netDev.IP, Convert.ToInt32(netDev.PortNo)))
                     {
                         AppCommon.ShowTips("M0080");
+                        CSysMess.IsConnecting = false;
                         return;
                     }
                 }
@@ -1012,6 +1027,7 @@ namespace WpfApp.Operation
                     if (netDev != null && !TcpSend.ConnectTCP(netDev.IP, Convert.ToInt32(netDev.PortNo)))
                     {
                         AppCommon.ShowTips("M0080");
+                        CSysMess.IsConnecting = false;
                         return;
                     }
                 }
@@ -1077,6 +1093,7 @@ namespace WpfApp.Operation
                     if (!con)
                     {
                         AppCommon.ShowTips("M0004");
+                        CSysMess.IsConnecting = false;
                         return;
                     }
                 }
@@ -1085,6 +1102,7 @@ namespace WpfApp.Operation
                     if (!UsbDataSend.USBConect())
                     {
                         AppCommon.ShowTips("M0004");
+                        CSysMess.IsConnecting = false;
                         return;
                     }
                 }
@@ -1093,6 +1111,7 @@ namespace WpfApp.Operation
                     if (netDev != null && !UdpSend.ConnectUDP(netDev.IP, Convert.ToInt32(netDev.PortNo)))
                     {
                         AppCommon.ShowTips("M0080");
+                        CSysMess.IsConnecting = false;
                         return;
                     }
                 }
@@ -1101,6 +1120,7 @@ namespace WpfApp.Operation
                     if (netDev != null && !TcpSend.ConnectTCP(netDev.IP, Convert.ToInt32(netDev.PortNo)))
                     {
                         AppCommon.ShowTips("M0080");
+                        CSysMess.IsConnecting = false;
                         return;
                     }
                 }
