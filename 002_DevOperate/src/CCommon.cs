@@ -220,7 +220,7 @@ namespace DevOperate
         /// </summary>
         /// <param name="array">源数组</param>
         /// <param name="targetNum">要查找的数</param>
-        /// <returns>目标数</returns>
+        /// <returns>目标数的下标，无此数时为其所在区间一端的下标</returns>
         public static int binarysearchKey(uint[] array, int targetNum)
         {
 
@@ -248,7 +248,7 @@ namespace DevOperate
             }
             int endtemp = (int)array[endSide];
             int benttemp = (int)array[beginSide];
-            int endSideIndex = Math.Abs((endtemp - benttemp) / 2) > Math.Abs(endtemp - targetNum) ? endtemp : benttemp;
+            int endSideIndex = Math.Abs((endtemp - benttemp) / 2) > Math.Abs(endtemp - targetNum) ? endSide : beginSide;
             return endSideIndex;
         }
 

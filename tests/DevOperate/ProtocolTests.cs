@@ -289,5 +289,13 @@ namespace Tests.DevOperate
             Assert.Equal(LinkMode.Ambiguity, (LinkMode)pro2.NetGroup.Rows[0]["linkmode"]);
             Assert.Equal("GAIN=Gain", pro2.NetGroup.Rows[0]["outlinkparas"]);
         }
+
+        [Fact]
+        public void BinarySearchGivesAnIndexWhetherOrNotTheValueIsThere()
+        {
+            uint[] sorted = { 10, 20, 30, 40, 50 };
+            Assert.Equal(3, CCommon.binarysearchKey(sorted, 40));
+            Assert.Equal(2, CCommon.binarysearchKey(sorted, 29));
+        }
     }
 }
