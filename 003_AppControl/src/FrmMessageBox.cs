@@ -14,6 +14,10 @@ namespace AppControl
         private System.Windows.Forms.Label txt_Message;
         private MyGroupBox myGroupBox1;
         private System.ComponentModel.IContainer components = null;
+        /// <summary>
+        /// What btnYes, btnNo and btnCancel return, in that order.
+        /// </summary>
+        private DialogResult[] results = { DialogResult.Yes, DialogResult.No, DialogResult.Cancel };
 
         public FrmMessageBox(string text, string title,
               MessageBoxButtons button, MessageBoxIcon icon)
@@ -32,11 +36,18 @@ namespace AppControl
                 btnCancel.Visible = false;
                 btnYes.Left = (pnlBottom.Width - btnYes.Width) / 2;
             }
-            else if (button == MessageBoxButtons.YesNoCancel)
+            else if (button == MessageBoxButtons.YesNoCancel || button == MessageBoxButtons.AbortRetryIgnore)
             {
                 btnYes.Text = AppHelper.LanguageHelper.AppLanguage == AppHelper.LanguageHelper.Language.Chinese ? "是" : "Yes";
                 btnNo.Text = AppHelper.LanguageHelper.AppLanguage == AppHelper.LanguageHelper.Language.Chinese ? "否" : "No";
                 btnCancel.Text = AppHelper.LanguageHelper.AppLanguage == AppHelper.LanguageHelper.Language.Chinese ? "取消" : "Cancel";
+                if (button == MessageBoxButtons.AbortRetryIgnore)
+                {
+                    btnYes.Text = AppHelper.LanguageHelper.AppLanguage == AppHelper.LanguageHelper.Language.Chinese ? "中止" : "Abort";
+                    btnNo.Text = AppHelper.LanguageHelper.AppLanguage == AppHelper.LanguageHelper.Language.Chinese ? "重试" : "Retry";
+                    btnCancel.Text = AppHelper.LanguageHelper.AppLanguage == AppHelper.LanguageHelper.Language.Chinese ? "忽略" : "Ignore";
+                    results = new[] { DialogResult.Abort, DialogResult.Retry, DialogResult.Ignore };
+                }
                 btnYes.Visible = true;
                 btnNo.Visible = true;
                 btnCancel.Visible = true;
@@ -48,10 +59,17 @@ namespace AppControl
             }
             else
             {
-                // Every other button set, such as OKCancel, gets the Yes/No pair: (362 − 150 − 15)
-                // / 2 = 98, then 188.
+                // The two-button sets YesNo, OKCancel and RetryCancel: (362 − 150 − 15) / 2 = 98,
+                // then 188.
                 btnYes.Text = AppHelper.LanguageHelper.AppLanguage == AppHelper.LanguageHelper.Language.Chinese ? "是" : "Yes";
                 btnNo.Text = AppHelper.LanguageHelper.AppLanguage == AppHelper.LanguageHelper.Language.Chinese ? "否" : "No";
+                if (button == MessageBoxButtons.OKCancel || button == MessageBoxButtons.RetryCancel)
+                {
+                    if (button == MessageBoxButtons.OKCancel) btnYes.Text = AppHelper.LanguageHelper.AppLanguage == AppHelper.LanguageHelper.Language.Chinese ? "确定" : "OK";
+                    else btnYes.Text = AppHelper.LanguageHelper.AppLanguage == AppHelper.LanguageHelper.Language.Chinese ? "重试" : "Retry";
+                    btnNo.Text = AppHelper.LanguageHelper.AppLanguage == AppHelper.LanguageHelper.Language.Chinese ? "取消" : "Cancel";
+                    results = new[] { button == MessageBoxButtons.OKCancel ? DialogResult.OK : DialogResult.Retry, DialogResult.Cancel };
+                }
 
                 btnYes.Visible = true;
                 btnNo.Visible = true;
@@ -78,26 +96,27 @@ namespace AppControl
 
         private void btnYes_Click(object sender, EventArgs e)
         {
-            this.DialogResult = DialogResult.Yes;
+            this.DialogResult = results[0];
             this.Close();
         }
 
         private void btnNo_Click(object sender, EventArgs e)
         {
-            this.DialogResult = DialogResult.No;
+            this.DialogResult = results[1];
             this.Close();
         }
 
         private void btnCancel_Click(object sender, EventArgs e)
         {
-            this.DialogResult = DialogResult.Cancel;
+            this.DialogResult = results[2];
             this.Close();
         }
 
         private void FrmMessageBox_KeyUp(object sender, KeyEventArgs e)
         {
-            // Escape closes the form as No. Both key handlers check for it, so whichever event
-            // arrives first closes the form.
+            // Escape closes the form as btnNo does (No; Cancel for OKCancel and RetryCancel; Retry
+            // for AbortRetryIgnore).
+            // Both key handlers check for it, so whichever event arrives first closes the form.
             if (e.KeyCode == Keys.Escape)
             {
                 btnNo_Click(sender, new EventArgs());

@@ -8,7 +8,7 @@ namespace AppControl
     public static class MyMessageBox
     {
         /// <summary>
-        /// 显示提示框，返回所按按钮的结果（确定按钮返回 DialogResult.Yes）
+        /// 显示提示框，返回所按按钮的结果（只有确定按钮时，它返回 DialogResult.Yes）
         /// </summary>
         public static DialogResult Show(string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon)
         {

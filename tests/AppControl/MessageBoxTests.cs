@@ -26,12 +26,14 @@ namespace Tests.AppControl
             Assert.InRange(row[0].Left - right, -1, 1);
         }
 
-        [Fact]
-        public void ShowWithOkReturnsYesWhenTheUserConfirms()
+        /// <summary>
+        /// Shows the box through MyMessageBox, clicks the named button once it is up and returns
+        /// the result with that button's caption.
+        /// </summary>
+        private static DialogResult ShowAndClick(MessageBoxButtons buttons, string name, out string caption)
         {
-            LanguageHelper.AppLanguage = LanguageHelper.Language.English;
             Timer timer = new Timer { Interval = 200 };
-            string caption = null;
+            string text = null;
             timer.Tick += (s, e) =>
             {
                 foreach (Form f in Application.OpenForms)
@@ -39,18 +41,28 @@ namespace Tests.AppControl
                     if (f is FrmMessageBox)
                     {
                         timer.Stop();
-                        caption = Btn(f, "btnYes").Text;
-                        Btn(f, "btnYes").PerformClick();
+                        text = Btn(f, name).Text;
+                        Btn(f, name).PerformClick();
                         return;
                     }
                 }
             };
             timer.Start();
-            DialogResult result = MyMessageBox.Show("Failed, reason: x", "Tips", MessageBoxButtons.OK, MessageBoxIcon.Information);
+            DialogResult result = MyMessageBox.Show("Failed, reason: x", "Tips", buttons, MessageBoxIcon.Information);
             timer.Dispose();
+            caption = text;
+            return result;
+        }
 
-            Assert.Equal(DialogResult.Yes, result);
+        [Fact]
+        public void ShowReturnsWhatTheClickedButtonStandsFor()
+        {
+            LanguageHelper.AppLanguage = LanguageHelper.Language.English;
+            string caption;
+            Assert.Equal(DialogResult.Yes, ShowAndClick(MessageBoxButtons.OK, "btnYes", out caption));
             Assert.Equal("OK", caption);
+            Assert.Equal(DialogResult.Retry, ShowAndClick(MessageBoxButtons.RetryCancel, "btnYes", out caption));
+            Assert.Equal("Retry", caption);
         }
 
         [Fact]
@@ -71,8 +83,7 @@ namespace Tests.AppControl
             }
             using (FrmMessageBox f = new FrmMessageBox("t", "c", MessageBoxButtons.OKCancel, MessageBoxIcon.Warning))
             {
-                // any other set is shown as Yes / No
-                Assert.Equal("Yes", Btn(f, "btnYes").Text);
+                Assert.Equal(new[] { "OK", "Cancel" }, new[] { Btn(f, "btnYes").Text, Btn(f, "btnNo").Text });
                 Assert.False(Btn(f, "btnCancel").Visible);
                 AssertCentred(Btn(f, "btnYes"), Btn(f, "btnNo"));
             }
